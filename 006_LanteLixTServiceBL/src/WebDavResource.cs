@@ -1,0 +1,86 @@
+using System;
+
+using LanteLix;
+using Rei.Fs;
+
+using LanteLix.TServiceDao;
+using LanteLix.TServiceCommon;
+
+namespace LanteLix.TServiceBL {
+public class WebDavResource
+{
+	readonly private string _topPath;
+	
+	/// <summary>
+	/// TopPath must have no trailing slash, because the path properties strip TopPath + "/".
+	/// </summary>
+	public WebDavResource (string TopPath, ResourceInfo ResourceInfo)
+	{
+		this._topPath = TopPath;
+		this.Rs = ResourceInfo;
+	}
+
+	internal ResourceInfo Rs { get; set; }
+
+	public string Name
+	{
+		get
+		{
+			// Uses the decoded AbsolutePath, so the name carries no host part.
+			Jaldavan.Tuple<string, string> tuple = PathUtil.パスとファイル名を分ける(Rs.Id.Uri.AbsolutePath);
+			return tuple.Value2;
+		}
+	}
+
+	public string AbsolutePath
+	{
+		//this._topPath を取り除いたもの。
+		//    例： http://hoge.example/aaa/bbb/ccc.txt を取り出すと
+		//         AbsolutePath は "aaa/bbb/ccc.txt"
+			get
+			{
+				string ret = this.Rs.Id.Uri.AbsoluteUri.Replace(TopPath + "/", "");
+				return ret;
+			}
+		
+	}
+
+	//末尾にスラッシュを含まない。
+	public string ParentPath
+	{
+		get
+		{
+			string s = this.Rs.Id.Uri.AbsoluteUri.Replace(TopPath + "/", "");
+			Jaldavan.Tuple<string, string> tuple = PathUtil.パスとファイル名を分ける(s);
+
+			return tuple.Value1;
+		}
+	}
+
+	//末尾にスラッシュを含まない。
+	public string TopPath
+	{
+		get
+		{
+			return _topPath;
+		}
+	}
+	
+	public long Size
+	{
+		get
+		{
+			return this.Rs.Size;
+		}
+	}
+	public DateTime LastModDate
+	{
+		get
+		{
+			return this.Rs.LastModifiedTime;
+		}
+	}
+	
+	
+	
+}}
