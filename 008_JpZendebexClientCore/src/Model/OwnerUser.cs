@@ -1,0 +1,16 @@
+using System.Xml.Serialization;
+
+namespace Jp.Zendebex.Client.Core.Model
+{
+    public class OwnerUser : Model
+    {
+        private string _name;
+
+        [XmlAttribute("name")]
+        public string Name
+        {
+            get { return _name; }
+            set { _name = value; }
+        }
+    }
+}
