@@ -27,6 +27,22 @@ namespace Tests
             Core.Transfer.PrepareSchema();
         }
 
+        /// <summary>
+        /// The first column of the first row of a query on master.db or transaction.db.
+        /// </summary>
+        public static object Scalar(string database, string sql)
+        {
+            using (var connection = new SQLiteConnection("data source=" + Path.Combine(Core.CurrentDatabasePath, database)))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = sql;
+                    return command.ExecuteScalar();
+                }
+            }
+        }
+
         // The WebDAV node started by stubs/webdav/start.sh with its defaults.
         public static readonly string WebDavUrl = Setting("WEBDAV_URL", "http://127.0.0.1:18081/dav");
         public static readonly string WebDavUser = Setting("WEBDAV_USER", "user");

@@ -871,27 +871,27 @@ namespace Jp.Zendebex.Client.Core.Transfer
 
 		static string GetSpecialType(string pathname)
 		{
-			if (pathname == SpecialType.Desktop.ToString())
+			if (pathname == ((long)SpecialType.Desktop).ToString())
 			{
 				return "**Desktop";
 			}
-			else if (pathname == SpecialType.Documents.ToString())
+			else if (pathname == ((long)SpecialType.Documents).ToString())
 			{
 				return "**Documents";
 			}
-			else if (pathname == SpecialType.Pictures.ToString())
+			else if (pathname == ((long)SpecialType.Pictures).ToString())
 			{
 				return "**Pictures";
 			}
-			else if (pathname == SpecialType.Musics.ToString())
+			else if (pathname == ((long)SpecialType.Musics).ToString())
 			{
 				return "**Musics";
 			}
-			else if (pathname == SpecialType.Videos.ToString())
+			else if (pathname == ((long)SpecialType.Videos).ToString())
 			{
 				return "**Videos";
 			}
-			else if (pathname == SpecialType.Downloads.ToString())
+			else if (pathname == ((long)SpecialType.Downloads).ToString())
 			{
 				return "**Downloads";
 			}
