@@ -20,8 +20,8 @@ namespace LanteLix.TServiceBL {
         /// loops never run and every wrapper returns Skip without calling the server.
         /// </summary>
         static DavfsWrapper() {
-            RetryMax = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.リトライ回数);
-            RetryInterVal = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.リトライまでの待ち時間);
+            RetryMax = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.RetryMax);
+            RetryInterVal = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.RetryInterVal);
         }
 
         #region リトライ
@@ -128,7 +128,7 @@ namespace LanteLix.TServiceBL {
                     result = action(davfs, dirname);
                     return ResultEnum.Success;
                 } catch (Exception e) {
-                    ResultEnum ret = ErrorHandler(e, null, dirname, null, null, ItemEnum.空ディレクトリ);
+                    ResultEnum ret = ErrorHandler(e, null, dirname, null, null, ItemEnum.Dir);
                     if (ret == ResultEnum.Success) {
                         Thread.Sleep((int)RetryInterVal);
                     }
@@ -167,7 +167,7 @@ namespace LanteLix.TServiceBL {
                     result = action(davfs, resource);
                     return ResultEnum.Success;
                 } catch (Exception e) {
-                    ResultEnum ret = ErrorHandler(e, null, resource.ParentPath, null, resource.Name, (resource.Size >= 0) ? ItemEnum.ファイル : ItemEnum.空ディレクトリ);
+                    ResultEnum ret = ErrorHandler(e, null, resource.ParentPath, null, resource.Name, (resource.Size >= 0) ? ItemEnum.File : ItemEnum.Dir);
                     if (ret == ResultEnum.Success) {
                         Thread.Sleep((int)RetryInterVal);
                     }
@@ -186,7 +186,7 @@ namespace LanteLix.TServiceBL {
         /// <param name="record"></param>
         /// <returns>Success:再試行　Skip:スキップ　Break:中止</returns>
         private static ResultEnum ErrorHandler(Exception e, TRecord record) {
-            return ErrorHandler(e, record, null, null, null, null, ItemEnum.空ディレクトリ);
+            return ErrorHandler(e, record, null, null, null, null, ItemEnum.Dir);
         }
         private static ResultEnum ErrorHandler(Exception e, string LocalPath, string ServerPath, string ComputerName, string Item, ItemEnum ItemStat) {
             return ErrorHandler(e, null, LocalPath, ServerPath, ComputerName, Item, ItemStat);
@@ -214,21 +214,21 @@ namespace LanteLix.TServiceBL {
             if (!ret.Silent) {
                 var log = TLog.Create(null, "Jp.Zendebex.Client.Core.OperationManager.HandleTransferError");
                 if (record != null) {
-                    log.WriteLog(record.ID, TLog.StatusEnum.StatusCode, hr.ToString());
+                    log.WriteLog(record.ID, TLog.StatusEnum.サーバーエラー, hr.ToString());
                 } else if (LocalPath == null && ServerPath == null && ComputerName == null && Item == null) {
-                    log.WriteLog(null, TLog.StatusEnum.StatusCode, hr.ToString());
+                    log.WriteLog(null, TLog.StatusEnum.サーバーエラー, hr.ToString());
                 } else {
                     // With path details but no record, a placeholder record is written so the log
                     // entry has an ID to attach to.
                     TRecord dummy = DummyRecord(LocalPath, ServerPath, ComputerName, Item, ItemStat);
-                    log.WriteLog(dummy.ID, TLog.StatusEnum.StatusCode, hr.ToString());
+                    log.WriteLog(dummy.ID, TLog.StatusEnum.サーバーエラー, hr.ToString());
                 }
             }
             if (ret.Kind == ErrorReactionKind.Break) return ResultEnum.Break;
-            if (ret.Kind == ErrorReactionKind.Success) return ResultEnum.Success;
+            if (ret.Kind == ErrorReactionKind.Retry) return ResultEnum.Success;
             if (ret.Kind == ErrorReactionKind.Skip) return ResultEnum.Skip;
-            if (ret.Kind == ErrorReactionKind.Kill) {
-                TKeyValueStore.SetValue(TKeyValueStore.KeyNameEnum.中断フラグ, "1");
+            if (ret.Kind == ErrorReactionKind.Suspend) {
+                TKeyValueStore.SetValue(TKeyValueStore.KeyNameEnum.Break, "1");
                 return ResultEnum.Break;
             }
             // An unrecognised reaction kind rethrows the original exception.
@@ -273,7 +273,7 @@ namespace LanteLix.TServiceBL {
                     result = davfs.GetInfo(uri);
                     return ResultEnum.Success;
                 } catch (Exception e) {
-                    var ret = ErrorHandler(e, null, uri.ToString(), null, null, ItemEnum.空ディレクトリ);
+                    var ret = ErrorHandler(e, null, uri.ToString(), null, null, ItemEnum.Dir);
                     if (ret == ResultEnum.Success) {
                         Thread.Sleep((int)RetryInterVal);
                     }
@@ -295,7 +295,7 @@ namespace LanteLix.TServiceBL {
                     stream = davfs.OpenRead(path);
                     return ResultEnum.Success;
                 } catch (Exception e) {
-                    var ret = ErrorHandler(e, null, path, null, null, ItemEnum.ファイル);
+                    var ret = ErrorHandler(e, null, path, null, null, ItemEnum.File);
                     if (ret == ResultEnum.Success) {
                         Thread.Sleep((int)RetryInterVal);
                     }
@@ -316,7 +316,7 @@ namespace LanteLix.TServiceBL {
                     stream = davfs.OpenWrite(parentinfo, item, size);
                     return ResultEnum.Success;
                 } catch (Exception e) {
-                    var ret = ErrorHandler(e, null, parentinfo.AbsolutePath, null, item, ItemEnum.ファイル);
+                    var ret = ErrorHandler(e, null, parentinfo.AbsolutePath, null, item, ItemEnum.File);
                     if (ret == ResultEnum.Success) {
                         Thread.Sleep((int)RetryInterVal);
                     }
@@ -340,7 +340,7 @@ namespace LanteLix.TServiceBL {
                 ServerStream.Close();
                 return ResultEnum.Success;
             } catch (Exception e) {
-                var ret = ErrorHandler(e, null, null, null, null, ItemEnum.空ディレクトリ);
+                var ret = ErrorHandler(e, null, null, null, null, ItemEnum.Dir);
                 return ret;
             }
         }
@@ -356,7 +356,7 @@ namespace LanteLix.TServiceBL {
             record.サーバパス = ((ServerPath == null) ? "" : ServerPath + "/") + ((Item == null) ? "" : Item);
             record.サーバパス = record.サーバパス.TrimEnd('/');
             record.コンピュータ名 = ((ComputerName == null) ? "" : ComputerName);
-            record.ルート種類 = RootEnum.システムオプション;
+            record.ルート種類 = RootEnum.NONE;
             record.ローカル絶対パス = LocalPath;
             // When there is no item name, the computer name stands in for it, or an empty string
             // if that is also null.

@@ -15,8 +15,8 @@ namespace LanteLix.TServiceBL {
         private static long RetryMax { get; set; }
 
         static FileTransfer() {
-            RetryMax = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.リトライ回数);
-            RetryInterVal = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.リトライまでの待ち時間);
+            RetryMax = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.RetryMax);
+            RetryInterVal = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.RetryInterVal);
         }
         /// <summary>
         /// 実行
@@ -34,7 +34,7 @@ namespace LanteLix.TServiceBL {
             //進捗記録
             TCurrentStatus.StartTransfer();
             //サーバから削除:ファイル
-            var recordsDeleteServerFile = TRecord.GetUpload削除対象データ(ItemEnum.ファイル);
+            var recordsDeleteServerFile = TRecord.GetUpload削除対象データ(ItemEnum.File);
             foreach (var record in recordsDeleteServerFile) {
                 // Every item first waits on the speed throttle and then checks for a stop, so a
                 // stop takes effect between items.
@@ -52,7 +52,7 @@ namespace LanteLix.TServiceBL {
             }
 
             //サーバから削除:空ディレクトリ
-            var recordsDeleteServerDirEmpty = TRecord.GetUpload削除対象データ(ItemEnum.空ディレクトリ);
+            var recordsDeleteServerDirEmpty = TRecord.GetUpload削除対象データ(ItemEnum.Dir);
             foreach (var record in recordsDeleteServerDirEmpty) {
                 SpeedWait.Wait処理();
                 if (中断確認()) return false;
@@ -68,7 +68,7 @@ namespace LanteLix.TServiceBL {
                 }
             }
             //サーバから削除:ディレクトリ
-            var recordsDeleteServerDir = TRecord.GetUpload削除対象データ(ItemEnum.ディレクトリ);
+            var recordsDeleteServerDir = TRecord.GetUpload削除対象データ(ItemEnum.Root);
             foreach (var record in recordsDeleteServerDir) {
                 SpeedWait.Wait処理();
                 if (中断確認()) return false;
@@ -83,7 +83,7 @@ namespace LanteLix.TServiceBL {
                 }
             }
             //サーバから削除:サーバ接続ルート
-            var recordsDeleteServerRoot = TRecord.GetUpload削除対象データ(ItemEnum.サーバ接続ルート);
+            var recordsDeleteServerRoot = TRecord.GetUpload削除対象データ(ItemEnum.Machine);
             foreach (var record in recordsDeleteServerRoot) {
                 SpeedWait.Wait処理();
                 if (中断確認()) return false;
@@ -100,7 +100,7 @@ namespace LanteLix.TServiceBL {
             }
 
             //ディレクトリ作成:コンピュータ名・宅内フォルダ
-            var recordsCreateServerDirRoot = TRecord.GetUpload対象データ(ItemEnum.サーバ接続ルート);
+            var recordsCreateServerDirRoot = TRecord.GetUpload対象データ(ItemEnum.Machine);
             foreach (var record in recordsCreateServerDirRoot) {
                 SpeedWait.Wait処理();
                 if (中断確認()) return false;
@@ -118,7 +118,7 @@ namespace LanteLix.TServiceBL {
                 }
             }
             //ディレクトリ作成:ディレクトリ
-            var recordsCreateServerDir = TRecord.GetUpload対象データ(ItemEnum.ディレクトリ);
+            var recordsCreateServerDir = TRecord.GetUpload対象データ(ItemEnum.Root);
             foreach (var record in recordsCreateServerDir) {
                 SpeedWait.Wait処理();
                 if (中断確認()) return false;
@@ -141,7 +141,7 @@ namespace LanteLix.TServiceBL {
             }
 
             //ディレクトリ作成:空ディレクトリ
-            var recordsCreateServerDirEmpty = TRecord.GetUpload対象データ(ItemEnum.空ディレクトリ);
+            var recordsCreateServerDirEmpty = TRecord.GetUpload対象データ(ItemEnum.Dir);
             foreach (var record in recordsCreateServerDirEmpty) {
                 SpeedWait.Wait処理();
                 if (中断確認()) return false;
@@ -163,7 +163,7 @@ namespace LanteLix.TServiceBL {
             }
 
             //ファイルアップロード
-            var recordsUpload = TRecord.GetUpload対象データ(ItemEnum.ファイル);
+            var recordsUpload = TRecord.GetUpload対象データ(ItemEnum.File);
             foreach (var record in recordsUpload) {
                 SpeedWait.Wait処理();
                 if (中断確認()) return false;
@@ -187,7 +187,7 @@ namespace LanteLix.TServiceBL {
                 }
             }
             //ディレクトリ作成:コンピュータ名・宅内フォルダ
-            var recordsDownRoot = TRecord.GetDownload対象データ(ItemEnum.サーバ接続ルート);
+            var recordsDownRoot = TRecord.GetDownload対象データ(ItemEnum.Machine);
             foreach (var record in recordsDownRoot) {
                 SpeedWait.Wait処理();
                 if (中断確認()) return false;
@@ -199,7 +199,7 @@ namespace LanteLix.TServiceBL {
                 TCurrentStatus.Update();
             }
             //ディレクトリ作成:ディレクトリ
-            var recordsDownDir = TRecord.GetDownload対象データ(ItemEnum.ディレクトリ);
+            var recordsDownDir = TRecord.GetDownload対象データ(ItemEnum.Root);
             foreach (var record in recordsDownDir) {
                 SpeedWait.Wait処理();
                 if (中断確認()) return false;
@@ -210,7 +210,7 @@ namespace LanteLix.TServiceBL {
             }
 
             //ディレクトリ作成:空ディレクトリ
-            var recordsDownDirEmpty = TRecord.GetDownload対象データ(ItemEnum.空ディレクトリ);
+            var recordsDownDirEmpty = TRecord.GetDownload対象データ(ItemEnum.Dir);
             foreach (var record in recordsDownDirEmpty) {
                 SpeedWait.Wait処理();
                 if (中断確認()) return false;
@@ -220,7 +220,7 @@ namespace LanteLix.TServiceBL {
                 TCurrentStatus.Update();
             }
             //ファイルダウンロード
-            var recordsDown = TRecord.GetDownload対象データ(ItemEnum.ファイル);
+            var recordsDown = TRecord.GetDownload対象データ(ItemEnum.File);
             foreach (var record in recordsDown) {
                 SpeedWait.Wait処理();
                 if (中断確認()) return false;
@@ -250,7 +250,7 @@ namespace LanteLix.TServiceBL {
         private static DavfsWrapper.ResultEnum DownloadInternal(TRecord record, WebDavControl davfs) {
             //上書きログ記録
             if (File.Exists(record.ローカル絶対パス))
-                _log.WriteLog(record.ID, TLog.StatusEnum.上書きダウンロード, "");
+                _log.WriteLog(record.ID, TLog.StatusEnum.ローカルにファイルを作成, "");
             try {
                 // File.OpenWrite does not truncate an existing file. The SetLength below cuts off
                 // leftover bytes when the new content is shorter.
@@ -259,7 +259,7 @@ namespace LanteLix.TServiceBL {
                         Stream stream = null;
                         var ret = DavfsWrapper.OpenRead(davfs, record.サーバパス, out stream);
                         if (ret == DavfsWrapper.ResultEnum.Success) {
-                            int bufsize = (int)TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.転送バッファサイズ);
+                            int bufsize = (int)TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.UpDownUnitSize);
                             byte[] buf = new byte[bufsize];
                             int cnt = 0, n;
                             while (true) {
@@ -284,13 +284,13 @@ namespace LanteLix.TServiceBL {
                     }
                 }
             } catch (UnauthorizedAccessException) {
-                _log.WriteLog(record.ID, TLog.StatusEnum.AccessDenied, "");
+                _log.WriteLog(record.ID, TLog.StatusEnum.ローカルファイルを開く権限が無く開けなかった, "");
                 return DavfsWrapper.ResultEnum.Skip;
             } catch (FileNotFoundException) {
-                _log.WriteLog(record.ID, TLog.StatusEnum.ファイルが見つかりません, "");
+                _log.WriteLog(record.ID, TLog.StatusEnum.ローカルファイルが存在しなかった, "");
                 return DavfsWrapper.ResultEnum.Skip;
             } catch (Exception e) {
-                _log.WriteLog(record.ID, TLog.StatusEnum.未定義エラー, e.Message + e.StackTrace);
+                _log.WriteLog(record.ID, TLog.StatusEnum.エラー発生, e.Message + e.StackTrace);
                 return DavfsWrapper.ResultEnum.Skip;
             }
         }
@@ -304,7 +304,7 @@ namespace LanteLix.TServiceBL {
             //ファイル確認と更新処理
             try {
                 if (!File.Exists(record.ローカル絶対パス)) {
-                    _log.WriteLog(record.ID, TLog.StatusEnum.ファイルが見つかりません, "");
+                    _log.WriteLog(record.ID, TLog.StatusEnum.ローカルファイルが存在しなかった, "");
                     return DavfsWrapper.ResultEnum.Skip;
                 }
                 var info = new FileInfo(record.ローカル絶対パス);
@@ -315,7 +315,7 @@ namespace LanteLix.TServiceBL {
                 }
             }
             catch(FileNotFoundException) {
-                _log.WriteLog(record.ID, TLog.StatusEnum.ファイルが見つかりません, "");
+                _log.WriteLog(record.ID, TLog.StatusEnum.ローカルファイルが存在しなかった, "");
                 return DavfsWrapper.ResultEnum.Skip;
             }
 
@@ -327,7 +327,7 @@ namespace LanteLix.TServiceBL {
                     try {
                         var ret = DavfsWrapper.OpenWrite(davfs, Parentinfo, item, record.サイズ.Value, out stream);
                         if (ret == DavfsWrapper.ResultEnum.Success) {
-                            int bufsize = (int)TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.転送バッファサイズ);
+                            int bufsize = (int)TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.UpDownUnitSize);
                             byte[] buf = new byte[bufsize];
                             int cnt = 0;
                             while (true) {
@@ -350,13 +350,13 @@ namespace LanteLix.TServiceBL {
                     }
                 }
             } catch (UnauthorizedAccessException) {
-                _log.WriteLog(record.ID, TLog.StatusEnum.AccessDenied, "");
+                _log.WriteLog(record.ID, TLog.StatusEnum.ローカルファイルを開く権限が無く開けなかった, "");
                 return DavfsWrapper.ResultEnum.Skip;
             } catch (FileNotFoundException) {
-                _log.WriteLog(record.ID, TLog.StatusEnum.ファイルが見つかりません, "");
+                _log.WriteLog(record.ID, TLog.StatusEnum.ローカルファイルが存在しなかった, "");
                 return DavfsWrapper.ResultEnum.Skip;
             } catch (Exception e) {
-                _log.WriteLog(record.ID, TLog.StatusEnum.未定義エラー, e.Message + e.StackTrace);
+                _log.WriteLog(record.ID, TLog.StatusEnum.エラー発生, e.Message + e.StackTrace);
                 return DavfsWrapper.ResultEnum.Skip;
             }
         }

@@ -32,13 +32,13 @@ namespace LanteLix.TServiceBL
         {
             DateTime? currentテスト = null; //新しくしている場合は値が入っている
 
-            TCurrentStatus.SetStatus(CurrentStatusEnum.StandBy);
+            TCurrentStatus.SetStatus(CurrentStatusEnum.Wait);
             while (true)
             {
                 // The version is read before any work starts. If the configuration changes during
                 // the scan or transfer, the older value is the one written back, so the newer
                 // version is still treated as not applied on the next pass.
-                var fileVersion = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.WebConfigVerUp);
+                var fileVersion = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.UpdateTaskMaxLogID);
                 // The exit flag is checked only at the top of each pass and after the scan. A stop
                 // request made during a sleep or a transfer takes effect when the loop next
                 // reaches one of these checks.
@@ -94,34 +94,34 @@ namespace LanteLix.TServiceBL
                 }
 
                 //ここからやっと処理できる
-                TCurrentStatus.SetStatus(CurrentStatusEnum.Wait_FileScan);
+                TCurrentStatus.SetStatus(CurrentStatusEnum.Scan);
 
                 FileScan(setting);
                 // An exit request made during a long scan skips the transfer and leaves the status
                 // at StandBy.
                 if (is終了フラグ())
                 {
-                    TCurrentStatus.SetStatus(CurrentStatusEnum.StandBy);
+                    TCurrentStatus.SetStatus(CurrentStatusEnum.Wait);
                     return;
                 }
 
-                TCurrentStatus.SetStatus(CurrentStatusEnum.Wait_FileTransfer);
+                TCurrentStatus.SetStatus(CurrentStatusEnum.Transfer);
 
                 var success = FileTransferMethod(setting);
                 // The applied version is recorded only after a successful transfer. A failure
                 // leaves the old version in place so the work is retried on the next pass.
                 if (success)
                 {
-                    TCurrentStatus.SetStatus(CurrentStatusEnum.Done_FileTransfer);
+                    TCurrentStatus.SetStatus(CurrentStatusEnum.Complete);
 
                     // WEB設定書き戻し
-                    TKeyValueStore.SetValue(TKeyValueStore.KeyNameEnum.AgentConfigVer, fileVersion.ToString());
+                    TKeyValueStore.SetValue(TKeyValueStore.KeyNameEnum.TransferMaxLogID, fileVersion.ToString());
                     var log = new TLog();
-                    log.WriteLog(null, TLog.StatusEnum.DB書き戻し, "");
+                    log.WriteLog(null, TLog.StatusEnum.転送完了, "");
                 }
                 else
                 {
-                    TCurrentStatus.SetStatus(CurrentStatusEnum.StandBy);
+                    TCurrentStatus.SetStatus(CurrentStatusEnum.Wait);
                 }
             }
         }
@@ -141,7 +141,7 @@ namespace LanteLix.TServiceBL
             catch (Exception ex)
             {
                 var log = TLog.Create(null, "FileTransfer_Exception");
-                log.WriteLog(null, TLog.StatusEnum.例外, ex.GetType() + "\r\n" + ex.Message + "\r\n" + ex.StackTrace);
+                log.WriteLog(null, TLog.StatusEnum.エラー発生, ex.GetType() + "\r\n" + ex.Message + "\r\n" + ex.StackTrace);
                 return false;
             }
         }
@@ -168,13 +168,13 @@ namespace LanteLix.TServiceBL
                         var log = TLog.Create(task.ID, "UpdateCheck");
                         switch (task.UpDownStatus)
                         {
-                            case TTask.UpDownStatusEnum.Local_To_Server:
+                            case TTask.UpDownStatusEnum.Upload:
                                 {
                                     var tmp = new TaskUpload();
                                     tmp.Scanning(Setting, log, task);
                                     break;
                                 }
-                            case TTask.UpDownStatusEnum.Server_To_Local:
+                            case TTask.UpDownStatusEnum.Download:
                                 {
                                     var tmp = new TaskDownSync();
                                     tmp.Execute(Setting, log, task);
@@ -191,7 +191,7 @@ namespace LanteLix.TServiceBL
             catch (Exception ex)
             {
                 var log = TLog.Create(null, "FileScan_Exception");
-                log.WriteLog(null, TLog.StatusEnum.例外, ex.GetType() + "\r\n" + ex.Message + "\r\n" + ex.StackTrace);
+                log.WriteLog(null, TLog.StatusEnum.エラー発生, ex.GetType() + "\r\n" + ex.Message + "\r\n" + ex.StackTrace);
             }
         }
 

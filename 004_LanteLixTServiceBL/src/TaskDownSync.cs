@@ -26,7 +26,7 @@ namespace LanteLix.TServiceBL
                     case DavfsWrapper.ResultEnum.Success:
                         break;
                 }
-                TRecord ParentRecord = TRecord.Sync_GetOne_TaskSPath(task.ID, wdr.AbsolutePath, ItemEnum.Top);
+                TRecord ParentRecord = TRecord.Sync_GetOne_TaskSPath(task.ID, wdr.AbsolutePath, ItemEnum.Dir);
                 RecursiveDir(log, task, davfs, wdr, true, ParentRecord, item.path);
 
             }
@@ -42,13 +42,13 @@ namespace LanteLix.TServiceBL
             {
                 ScanMember = new TRecord();
                 ScanMember.TaskID = task.ID;
-                ScanMember.ルート種類 = RootEnum.UNKNOWN;
+                ScanMember.ルート種類 = RootEnum.NONE;
                 ScanMember.コンピュータ名 = "";
                 ScanMember.アイテム名 = System.Uri.UnescapeDataString(resource.Name.Replace("+", "%20")); ;
 
                 if (TopFlag)
                 {
-                    ScanMember.アイテムステータス = ItemEnum.Top;
+                    ScanMember.アイテムステータス = ItemEnum.Dir;
                     ScanMember.ペアレントID = null;
                 }
                 else
@@ -117,7 +117,7 @@ namespace LanteLix.TServiceBL
             {
                 ScanMember = new TRecord();
                 ScanMember.TaskID = task.ID;
-                ScanMember.ルート種類 = RootEnum.UNKNOWN;
+                ScanMember.ルート種類 = RootEnum.NONE;
                 ScanMember.コンピュータ名 = "";
                 
                 ScanMember.アイテム名 = System.Uri.UnescapeDataString(resource.Name.Replace("+", "%20")); ;

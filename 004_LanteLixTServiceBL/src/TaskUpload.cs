@@ -132,7 +132,7 @@ namespace LanteLix.TServiceBL
 				var find = new TRecord();
 				find.ペアレントID = parent.ID;
 				var datas = TRecord.GetChildren(find);
-				DBCleanup(datas, paths, ItemEnum.音);
+				DBCleanup(datas, paths, ItemEnum.Dir);
 
 				foreach (string path in paths)
 				{
@@ -171,7 +171,7 @@ namespace LanteLix.TServiceBL
 						else
 						{
 							string name = System.IO.Path.GetFileName(path);
-							var f = RecordRegistration(parent, name, ItemEnum.音, path, null, null, log);
+							var f = RecordRegistration(parent, name, ItemEnum.Dir, path, null, null, log);
 							cp = f;
 							DBUpdateDirs(f, log);
 						}
@@ -183,7 +183,7 @@ namespace LanteLix.TServiceBL
 				// Any exception, such as access denied, is logged against the last record
 				// registered at this level, or against the parent if none was registered yet. The
 				// rest of this folder is then skipped.
-				log.WriteLog(cp.ID, TClient.TServiceDB.TLog.StatusEnum.エラー, ex.Message);
+				log.WriteLog(cp.ID, TClient.TServiceDB.TLog.StatusEnum.エラー発生, ex.Message);
 			}
 		}
 
@@ -219,7 +219,7 @@ namespace LanteLix.TServiceBL
 				var find = new TRecord();
 				find.ペアレントID = parent.ID;
 				var datas = TRecord.GetChildren(find);
-				DBCleanup(datas, paths, ItemEnum.ファイル);
+				DBCleanup(datas, paths, ItemEnum.File);
 
 				foreach (string file in paths)
 				{
@@ -249,13 +249,13 @@ namespace LanteLix.TServiceBL
 						{
 							DBDelete(datas_[0]);
 						}
-						cp = RecordRegistration(parent, name, ItemEnum.ファイル, file, fi.Length, fi.LastWriteTime, log);
+						cp = RecordRegistration(parent, name, ItemEnum.File, file, fi.Length, fi.LastWriteTime, log);
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-				log.WriteLog(cp.ID, TClient.TServiceDB.TLog.StatusEnum.エラー, ex.Message);
+				log.WriteLog(cp.ID, TClient.TServiceDB.TLog.StatusEnum.エラー発生, ex.Message);
 			}
 		}
 
@@ -332,7 +332,7 @@ namespace LanteLix.TServiceBL
 			
 			if (find == null)
 			{
-				find = RecordRegistration(top, RootEnum.なし, h, ItemEnum.フォルダ, null, null, null, log);
+				find = RecordRegistration(top, RootEnum.NONE, h, ItemEnum.Root, null, null, null, log);
 			}
 
 			var root = Path.GetPathRoot(x).ToUpper();
@@ -351,7 +351,7 @@ namespace LanteLix.TServiceBL
 				// Inverse of the drive-letter mapping, giving the lowercase record name: a
 				// RootEnum value of 3 gives (3 - 1) + 'a' = 'c'.
 				string alphabet = ((char)(((int)csidl - 1) + 'a')).ToString();
-				return RecordRegistration(find, csidl, alphabet, ItemEnum.フォルダ, root, null, null, log);
+				return RecordRegistration(find, csidl, alphabet, ItemEnum.Root, root, null, null, log);
 			}
 		}
 
@@ -363,7 +363,7 @@ namespace LanteLix.TServiceBL
 
 			if (find == null)
 			{
-				find = RecordRegistration(top, RootEnum.なし, h, ItemEnum.フォルダ, null, null, null, log);
+				find = RecordRegistration(top, RootEnum.NONE, h, ItemEnum.Root, null, null, null, log);
 			}
 
 			TRecord rec = new TRecord();
@@ -377,7 +377,7 @@ namespace LanteLix.TServiceBL
 			else
 			{
 				RootEnum csidl = SpecialTypeToRootEnum(StringToSpecialType(x.Key));
-				return RecordRegistration(find, csidl, x.Key, ItemEnum.音, x.Value, null, null, log);
+				return RecordRegistration(find, csidl, x.Key, ItemEnum.Dir, x.Value, null, null, log);
 			}
 		}
 
@@ -385,14 +385,14 @@ namespace LanteLix.TServiceBL
 		{
 			switch (s)
 			{
-				case "desktop": case "Desktop": return SpecialType.デスクトップ;
-				case "document": case "Document": return SpecialType.ドキュメント;
-				case "picture": case "Picture": return SpecialType.ピクチャ;
-				case "music": case "Music": return SpecialType.ミュージック;
-				case "video": case "Video": return SpecialType.ビデオ;
-				case "download": case "Download": return SpecialType.ダウンロード;
+				case "desktop": case "Desktop": return SpecialType.Desktop;
+				case "document": case "Document": return SpecialType.Documents;
+				case "picture": case "Picture": return SpecialType.Pictures;
+				case "music": case "Music": return SpecialType.Music;
+				case "video": case "Video": return SpecialType.Videos;
+				case "download": case "Download": return SpecialType.Downloads;
 				// Any unrecognised name falls back to the desktop type instead of failing.
-				default: return SpecialType.デスクトップ;
+				default: return SpecialType.Desktop;
 			}
 		}
 
@@ -400,13 +400,13 @@ namespace LanteLix.TServiceBL
 		{
 			switch (st)
 			{
-				case SpecialType.デスクトップ: return RootEnum.デスクトップ;
-				case SpecialType.ドキュメント: return RootEnum.ドキュメント;
-				case SpecialType.ピクチャ: return RootEnum.ピクチャ;
-				case SpecialType.ミュージック: return RootEnum.ミュージック;
-				case SpecialType.ビデオ: return RootEnum.ビデオ;
-				case SpecialType.ダウンロード: return RootEnum.ダウンロード;
-				default: return RootEnum.特殊;
+				case SpecialType.Desktop: return RootEnum.FOLDERID_Desktop;
+				case SpecialType.Documents: return RootEnum.FOLDERID_Documents;
+				case SpecialType.Pictures: return RootEnum.FOLDERID_Pictures;
+				case SpecialType.Music: return RootEnum.FOLDERID_Musics;
+				case SpecialType.Videos: return RootEnum.FOLDERID_Videos;
+				case SpecialType.Downloads: return RootEnum.FOLDERID_Downloads;
+				default: return RootEnum.NONE;
 			}
 		}
 
@@ -424,12 +424,12 @@ namespace LanteLix.TServiceBL
 		{
 			switch ((SpecialType)n)
 			{
-				case SpecialType.デスクトップ: return "desktop";
-				case SpecialType.ドキュメント: return "document";
-				case SpecialType.ピクチャ: return "picture";
-				case SpecialType.ミュージック: return "music";
-				case SpecialType.ビデオ: return "video";
-				case SpecialType.ダウンロード: return "download";
+				case SpecialType.Desktop: return "desktop";
+				case SpecialType.Documents: return "document";
+				case SpecialType.Pictures: return "picture";
+				case SpecialType.Music: return "music";
+				case SpecialType.Videos: return "video";
+				case SpecialType.Downloads: return "download";
 				default: return null;
 			}
 		}
@@ -495,7 +495,7 @@ namespace LanteLix.TServiceBL
 					}
 				}
 
-				ItemEnum item = ItemEnum.音;
+				ItemEnum item = ItemEnum.Dir;
 
 				var find = new TRecord();
 				find.ペアレントID = parent.ID;
@@ -531,7 +531,7 @@ namespace LanteLix.TServiceBL
 					}
 					catch (UnauthorizedAccessException error)
 					{
-						log.WriteLog(cp.ID, TClient.TServiceDB.TLog.StatusEnum.エラー, error.Message);
+						log.WriteLog(cp.ID, TClient.TServiceDB.TLog.StatusEnum.エラー発生, error.Message);
 					}
 					return null;
 				}
@@ -574,12 +574,12 @@ namespace LanteLix.TServiceBL
 						string x;
 						switch ((SpecialType)intspecial)
 						{
-							case SpecialType.デスクトップ: x = "Desktop"; break;
-							case SpecialType.ドキュメント: x = "Documents"; break;
-							case SpecialType.ピクチャ: x = "Pictures"; break;
-							case SpecialType.ミュージック: x = "Music"; break;
-							case SpecialType.ビデオ: x = "Videos"; break;
-							case SpecialType.ダウンロード: x = "Downloads"; break;
+							case SpecialType.Desktop: x = "Desktop"; break;
+							case SpecialType.Documents: x = "Documents"; break;
+							case SpecialType.Pictures: x = "Pictures"; break;
+							case SpecialType.Music: x = "Music"; break;
+							case SpecialType.Videos: x = "Videos"; break;
+							case SpecialType.Downloads: x = "Downloads"; break;
 							default: return false;
 						}
 						special = x;
@@ -605,25 +605,25 @@ namespace LanteLix.TServiceBL
 
 		static RootEnum CSIDLTranslator(int csidl)
 		{
-			switch ((CSIDLEnum)csidl)
+			switch ((SpecialFolderEnum)csidl)
 			{
-				case CSIDLEnum.CSIDL_DESKTOP: return RootEnum.CSIDL_DESKTOP;
-				case CSIDLEnum.CSIDL_PERSONAL: return RootEnum.CSIDL_PERSONAL;
-				case CSIDLEnum.CSIDL_FAVORITES: return RootEnum.CSIDL_FAVORITES;
-				case CSIDLEnum.CSIDL_MYMUSIC: return RootEnum.CSIDL_MYMUSIC;
-				case CSIDLEnum.CSIDL_MYVIDEO: return RootEnum.CSIDL_MYVIDEO;
-				case CSIDLEnum.CSIDL_DESKTOPDIRECTORY: return RootEnum.CSIDL_DESKTOPDIRECTORY;
-				case CSIDLEnum.CSIDL_COMMON_DESKTOPDIRECTORY: return RootEnum.CSIDL_COMMON_DESKTOPDIRECTORY;
-				case CSIDLEnum.CSIDL_APPDATA: return RootEnum.CSIDL_APPDATA;
-				case CSIDLEnum.CSIDL_LOCAL_APPDATA: return RootEnum.CSIDL_LOCAL_APPDATA;
-				case CSIDLEnum.CSIDL_COMMON_FAVORITES: return RootEnum.CSIDL_COMMON_FAVORITES;
-				case CSIDLEnum.CSIDL_COMMON_APPDATA: return RootEnum.CSIDL_COMMON_APPDATA;
-				case CSIDLEnum.CSIDL_MYPICTURES: return RootEnum.CSIDL_MYPICTURES;
-				case CSIDLEnum.CSIDL_COMMON_DOCUMENTS: return RootEnum.CSIDL_COMMON_DOCUMENTS;
-				case CSIDLEnum.CSIDL_COMMON_MUSIC: return RootEnum.CSIDL_COMMON_MUSIC;
-				case CSIDLEnum.CSIDL_COMMON_PICTURES: return RootEnum.CSIDL_COMMON_PICTURES;
-				case CSIDLEnum.CSIDL_COMMON_VIDEO: return RootEnum.CSIDL_COMMON_VIDEO;
-				default: return RootEnum.特殊;
+				case SpecialFolderEnum.CSIDL_DESKTOP: return RootEnum.CSIDL_DESKTOP;
+				case SpecialFolderEnum.CSIDL_PERSONAL: return RootEnum.CSIDL_PERSONAL;
+				case SpecialFolderEnum.CSIDL_FAVORITES: return RootEnum.CSIDL_FAVORITES;
+				case SpecialFolderEnum.CSIDL_MYMUSIC: return RootEnum.CSIDL_MYMUSIC;
+				case SpecialFolderEnum.CSIDL_MYVIDEO: return RootEnum.CSIDL_MYVIDEO;
+				case SpecialFolderEnum.CSIDL_DESKTOPDIRECTORY: return RootEnum.CSIDL_DESKTOPDIRECTORY;
+				case SpecialFolderEnum.CSIDL_COMMON_DESKTOPDIRECTORY: return RootEnum.CSIDL_COMMON_DESKTOPDIRECTORY;
+				case SpecialFolderEnum.CSIDL_APPDATA: return RootEnum.CSIDL_APPDATA;
+				case SpecialFolderEnum.CSIDL_LOCAL_APPDATA: return RootEnum.CSIDL_LOCAL_APPDATA;
+				case SpecialFolderEnum.CSIDL_COMMON_FAVORITES: return RootEnum.CSIDL_COMMON_FAVORITES;
+				case SpecialFolderEnum.CSIDL_COMMON_APPDATA: return RootEnum.CSIDL_COMMON_APPDATA;
+				case SpecialFolderEnum.CSIDL_MYPICTURES: return RootEnum.CSIDL_MYPICTURES;
+				case SpecialFolderEnum.CSIDL_COMMON_DOCUMENTS: return RootEnum.CSIDL_COMMON_DOCUMENTS;
+				case SpecialFolderEnum.CSIDL_COMMON_MUSIC: return RootEnum.CSIDL_COMMON_MUSIC;
+				case SpecialFolderEnum.CSIDL_COMMON_PICTURES: return RootEnum.CSIDL_COMMON_PICTURES;
+				case SpecialFolderEnum.CSIDL_COMMON_VIDEO: return RootEnum.CSIDL_COMMON_VIDEO;
+				default: return RootEnum.NONE;
 
 			}
 		}
@@ -631,36 +631,36 @@ namespace LanteLix.TServiceBL
 		static SpecialType KnownFolderToSpecialType(Guid known)
 		{
 			if (known == KnownFolder.FOLDERID_Desktop || known == KnownFolder.FOLDERID_PublicDesktop)
-			{ return SpecialType.デスクトップ; }
+			{ return SpecialType.Desktop; }
 			else if (known == KnownFolder.FOLDERID_Documents || known == KnownFolder.FOLDERID_PublicDocuments) 
-			{ return SpecialType.ドキュメント; }
+			{ return SpecialType.Documents; }
 			else if (known == KnownFolder.FOLDERID_Pictures || known == KnownFolder.FOLDERID_PublicPictures) 
-			{ return SpecialType.ピクチャ; }
+			{ return SpecialType.Pictures; }
 			else if (known == KnownFolder.FOLDERID_Music || known == KnownFolder.FOLDERID_PublicMusic) 
-			{ return SpecialType.ミュージック; }
+			{ return SpecialType.Music; }
 			else if (known == KnownFolder.FOLDERID_Videos || known == KnownFolder.FOLDERID_PublicVideos) 
-			{ return SpecialType.ビデオ; }
+			{ return SpecialType.Videos; }
 			else if (known == KnownFolder.FOLDERID_Downloads || known == KnownFolder.FOLDERID_PublicDownloads) 
-			{ return SpecialType.ダウンロード; }
+			{ return SpecialType.Downloads; }
 			throw new ArgumentException();
 		}
 
 		static RootEnum CSIDLTranslator(Guid csidl)
 		{
 			if (csidl == KnownFolder.FOLDERID_Desktop || csidl == KnownFolder.FOLDERID_PublicDesktop)
-			{ return RootEnum.デスクトップ; }
+			{ return RootEnum.FOLDERID_Desktop; }
 			else if (csidl == KnownFolder.FOLDERID_Documents || csidl == KnownFolder.FOLDERID_PublicDocuments)
-			{ return RootEnum.ドキュメント; }
+			{ return RootEnum.FOLDERID_Documents; }
 			else if (csidl == KnownFolder.FOLDERID_Pictures || csidl == KnownFolder.FOLDERID_PublicPictures) 
-			{ return RootEnum.ピクチャ; }
+			{ return RootEnum.FOLDERID_Pictures; }
 			else if (csidl == KnownFolder.FOLDERID_Music || csidl == KnownFolder.FOLDERID_PublicMusic) 
-			{ return RootEnum.ミュージック; }
+			{ return RootEnum.FOLDERID_Musics; }
 			else if (csidl == KnownFolder.FOLDERID_Videos || csidl == KnownFolder.FOLDERID_PublicVideos) 
-			{ return RootEnum.ビデオ; }
+			{ return RootEnum.FOLDERID_Videos; }
 			else if (csidl == KnownFolder.FOLDERID_Downloads || csidl == KnownFolder.FOLDERID_PublicDownloads) 
-			{ return RootEnum.ダウンロード; }
+			{ return RootEnum.FOLDERID_Downloads; }
 
-			return RootEnum.特殊;
+			return RootEnum.NONE;
 		}
 
 		static TRecord RecordRegistration(TRecord parent, RootEnum RootKind, string name, ItemEnum status, string LocalPath,
@@ -685,14 +685,14 @@ namespace LanteLix.TServiceBL
 
 			switch (status)
 			{
-				case ItemEnum.フォルダ:
-				case ItemEnum.ファイル:
+				case ItemEnum.Root:
+				case ItemEnum.File:
 				// Only these three item kinds are written without a log entry. Any other status
 				// also gets a log row with the ダミー status.
-				case ItemEnum.音:
+				case ItemEnum.Dir:
 					break;
 				default:
-					log.WriteLog(data.ID, TClient.TServiceDB.TLog.StatusEnum.ダミー, "");
+					log.WriteLog(data.ID, TClient.TServiceDB.TLog.StatusEnum.レコードにルートを追加, "");
 					break;
 			}
 
@@ -706,7 +706,7 @@ namespace LanteLix.TServiceBL
 			var data = new TRecord();
 			data.サーバパス = ServerPath + "/" + Item;
 			data.コンピュータ名 = ComputerName;
-			data.ルート種類 = RootEnum.なし;
+			data.ルート種類 = RootEnum.NONE;
 			data.ローカル絶対パス = LocalPath;
 			data.アイテム名 = (Item == null) ? ComputerName : Item;
 			data.アイテムステータス = ItemStat;

@@ -1,6 +1,5 @@
 using System;
 
-using LanteLix.TServiceDao;
 
 namespace LanteLix.TServiceBL
 {

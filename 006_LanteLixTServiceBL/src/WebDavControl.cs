@@ -6,7 +6,6 @@ using LanteLix;
 using Rei.Fs;
 using Rei.Fs.Webdav;
 
-using LanteLix.TServiceDao;
 
 namespace LanteLix.TServiceBL
 {

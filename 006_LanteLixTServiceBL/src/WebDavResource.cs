@@ -3,8 +3,7 @@ using System;
 using LanteLix;
 using Rei.Fs;
 
-using LanteLix.TServiceDao;
-using LanteLix.TServiceCommon;
+using TServiceCommon;
 
 namespace LanteLix.TServiceBL {
 public class WebDavResource

@@ -525,7 +525,7 @@ namespace LanteLix.TServiceDB
                                                     + "@size, @updatedate, @procflag, @deleteflag"
                                                     + ") ; select last_insert_rowid()";
 
-                        var parameterId = new SQLiteParameter("@taskid", DbType.Int64);
+                        var parameterId = new SQLiteParameter("@TaskId", DbType.Int64);
                         cmd.Parameters.Add(parameterId);
                         parameterId.Value = this.TaskID == null ? DBNull.Value : (object)this.TaskID;
 

@@ -105,14 +105,12 @@ namespace TClient.TServiceDB
                     using (var cmd = conn.CreateCommand())
                     {
                         cmd.CommandText = Sql;
-                        // The parameter names differ in case from the SQL text; the match relies
-                        // on the provider treating them case-insensitively.
-                        cmd.Parameters.Add(new SQLiteParameter("@logid", DbType.Int64) { Value = ID });
-                        cmd.Parameters.Add(new SQLiteParameter("@procdate", DbType.DateTime) { Value = DateTime.Now });
+                        cmd.Parameters.Add(new SQLiteParameter("@LogId", DbType.Int64) { Value = ID });
+                        cmd.Parameters.Add(new SQLiteParameter("@ProcDate", DbType.DateTime) { Value = DateTime.Now });
                         // A null RecordID is passed as a null parameter value rather than
                         // DBNull.Value.
-                        cmd.Parameters.Add(new SQLiteParameter("@recordid", DbType.Int64) { Value = RecordID });
-                        cmd.Parameters.Add(new SQLiteParameter("@status", DbType.Int64) { Value = (long)status });
+                        cmd.Parameters.Add(new SQLiteParameter("@RecordId", DbType.Int64) { Value = RecordID });
+                        cmd.Parameters.Add(new SQLiteParameter("@Status", DbType.Int64) { Value = (long)status });
                         cmd.Parameters.Add(new SQLiteParameter("@message", DbType.String) { Value = message });
                         cmd.ExecuteNonQuery();
                     }
@@ -142,7 +140,7 @@ namespace TClient.TServiceDB
                     {
                         cmd.CommandText = Sql;
 
-                        cmd.Parameters.Add(new SQLiteParameter("@status", DbType.Int64) { Value = (long)StatusEnum.設定を更新 });
+                        cmd.Parameters.Add(new SQLiteParameter("@Status", DbType.Int64) { Value = (long)StatusEnum.設定を更新 });
                         cmd.Parameters.Add(new SQLiteParameter("@taskid", DbType.Int64) { Value = id });
                         var v = cmd.ExecuteScalar();
 
