@@ -95,6 +95,7 @@ namespace Tests
             // The node folder arrives under its own name.
             Assert.Equal("x", File.ReadAllText(local + "/share/x.txt"));
             Assert.Equal("y", File.ReadAllText(local + "/share/sub/y y.txt"));
+            Assert.Empty(TTask.Load());
         }
 
         [Fact]

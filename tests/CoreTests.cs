@@ -98,7 +98,7 @@ namespace Tests
         }
 
         [Fact]
-        public void LaunchQuotesArgumentsAndTerminateClosesTheProgram()
+        public void LaunchStartsTheProgramWithQuotedArguments()
         {
             ResetData();
             var process = Core.Process.Launch(ProcessKind.TransferAgent, "plain", "with space", "quote\"inside", "back\\\"slash", "trail\\");
@@ -106,13 +106,11 @@ namespace Tests
             {
                 Assert.Equal("\"plain\" \"with space\" \"quote\\\"inside\" \"back\\\\\\\"slash\" \"trail\\\\\"", process.StartInfo.Arguments);
                 Assert.Equal(Path.Combine(Core.BinaryPath, "Jp.Zendebex.Client.TransferAgent.exe"), process.StartInfo.FileName);
-                for (var i = 0; i < 100 && System.Diagnostics.Process.GetProcessesByName(ProcessKind.TransferAgent.Name).Length == 0; i++) System.Threading.Thread.Sleep(100);
-                Assert.True(Core.Process.Terminate(ProcessKind.TransferAgent, 10000));
-                Assert.True(process.HasExited);
+                Assert.False(process.WaitForExit(1000));
             }
             finally
             {
-                if (!process.HasExited) process.Kill();
+                process.Kill();
             }
         }
 

@@ -30,6 +30,8 @@ namespace LanteLix.TServiceBL
                 RecursiveDir(log, task, davfs, wdr, true, ParentRecord, item.path);
 
             }
+            // A download is one-shot: once scanned, the task leaves the list Load returns.
+            task.処理完了();
 
         }
 
