@@ -36,7 +36,7 @@ namespace Jp.Zendebex.Client.ControlPanel
 
         public void RegisterTasks(string json)
         {
-            // Example: [{"task_id":"t","direction":"upload","continuity":"multiple","interval":60,
+            // Example: [{"task_id":null,"direction":"upload","continuity":"multiple","interval":60,
             // "locations":[{"kind":"desktop","label":"Desktop"}]}].
             Operation.RegisterTasks(Deserialize<IList<Task>>(json));
         }
