@@ -13,13 +13,8 @@ namespace At.Pkgs.Logging
 {
     public enum LogLevel
     {
-        Trace,
         Debug,
-        Information,
-        Notice,
-        Warning,
-        Error,
-        Fatal
+        Error
     }
 
     public class LogManager
