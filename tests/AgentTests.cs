@@ -190,12 +190,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// A custom upload folder directly under / (lowercase, as the scan lowercases targets), with
-        /// files holding their own relative paths.
+        /// A nested custom upload folder (lowercase, as the scan lowercases targets), with files
+        /// holding their own relative paths.
         /// </summary>
         private string CustomFolder(params string[] files)
         {
-            var folder = Folder("/zdagent-" + _repo);
+            var folder = Path.Combine(Folder(Path.Combine(Path.GetTempPath(), "zdagent-" + _repo)), "nested");
             foreach (var file in files) Write(folder + "/" + file, file);
             return folder;
         }
@@ -219,7 +219,7 @@ namespace Tests
         /// </summary>
         private string Node(string custom, string file)
         {
-            return Node("root/O/" + Path.GetFileName(custom) + "/" + file);
+            return Node("root/O/" + custom.TrimStart('/') + "/" + file);
         }
 
         private string Node(string path)

@@ -64,6 +64,9 @@ namespace Tests
         public void TransferItemsSuspendAndResume()
         {
             var transfer = _form.MainMenuStrip.Items.OfType<MainForm.ToolStripValueSelectItem<bool>>().Single();
+            // On the tray, Mono closes the shown menu before the item's Click runs.
+            _form.MainMenuStrip.Show(System.Drawing.Point.Empty);
+            _form.MainMenuStrip.Close(ToolStripDropDownCloseReason.ItemClicked);
 
             Click(SubItem(transfer, "無効"));
             Assert.False(TestSupport.Core.Transfer.IsWorking());

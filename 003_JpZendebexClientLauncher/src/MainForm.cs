@@ -47,14 +47,14 @@ namespace Jp.Zendebex.Client.Launcher
 
 		public NotifyIcon NotifyIcon => _notifyIcon;
 
-		public NativeWindow NotifyIconWindow
+		public IWin32Window NotifyIconWindow
 		{
 			get
 			{
 				// This reads NotifyIcon's non-public "window" field; its handle is compared with
 				// the foreground window when the menu closes.
 				var fieldInfo = typeof( NotifyIcon ).GetField( "window", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic );
-				return (NativeWindow)fieldInfo.GetValue( this.NotifyIcon );
+				return (IWin32Window)fieldInfo.GetValue( this.NotifyIcon );
 			}
 		}
 

@@ -455,11 +455,11 @@ namespace LanteLix.TServiceBL
 		{
 			var cp = parent;
 			// The target must begin with the path already processed. The remainder is split on
-			// backslashes, and a leading empty segment from the separator is skipped, so each call
+			// directory separators, and a leading empty segment from the separator is skipped, so each call
 			// goes down exactly one level.
 			var rest = 目的地.Substring(処理中path.Length);
 
-				string[] names = rest.Split(new string[] { @"\" }, StringSplitOptions.None);
+				string[] names = rest.Split(new string[] { Path.DirectorySeparatorChar.ToString() }, StringSplitOptions.None);
 
 				string nextpath = 処理中path;
 				string childDisp = "";
@@ -502,11 +502,11 @@ namespace LanteLix.TServiceBL
 				var datas = TRecord.GetChildren(find);
 				foreach (TRecord data in datas)
 				{
-					// A child is reused only when its path equals the full target. Intermediate
-					// segments are re-registered whenever they are not the target itself.
-					if (目的地.Equals(data.ローカル絶対パス, StringComparison.OrdinalIgnoreCase))
+					// A child whose path equals the next segment's path is reused, the target
+					// itself or an intermediate folder that is gone down through.
+					if (nextpath.Equals(data.ローカル絶対パス, StringComparison.OrdinalIgnoreCase))
 					{
-						return data;
+						return nextpath == 目的地 ? data : Get目的地(data, 目的地, nextpath, log);
 					}
 				}
 
