@@ -455,8 +455,8 @@ namespace LanteLix.TServiceBL
 		{
 			var cp = parent;
 			// The target must begin with the path already processed. The remainder is split on
-			// directory separators, and a leading empty segment from the separator is skipped, so each call
-			// goes down exactly one level.
+			// directory separators, and a leading empty segment from the separator is skipped, so
+			// each call goes down exactly one level.
 			var rest = 目的地.Substring(処理中path.Length);
 
 				string[] names = rest.Split(new string[] { Path.DirectorySeparatorChar.ToString() }, StringSplitOptions.None);
