@@ -106,6 +106,10 @@ namespace Tests
             Core.Transfer.UpdateTasks(new List<Task>() { UploadTask(task.TaskId, 30, Custom("/other")) });
             Assert.Equal("/other", TTask.Load().Single().処理対象ディレクトリ.Single().path);
             Assert.Equal(logs + 2, Count("select count(*) from Log"));
+
+            // A commit the database refuses (a folder with no path) is rolled back and reported.
+            Assert.Throws<System.Data.SQLite.SQLiteException>(() => Core.Transfer.UpdateTasks(new List<Task>() { UploadTask(task.TaskId, 15, Custom(null)) }));
+            Assert.Equal(30L, Count("select freq from Tasks where id = " + task.TaskId));
         }
 
         [Fact]
@@ -125,6 +129,12 @@ namespace Tests
             var loaded = TTask.Load().Single(t => t.ID == long.Parse(download.TaskId));
             Assert.Equal(TTask.UpDownStatusEnum.Download, loaded.UpDownStatus);
             Assert.Null(loaded.処理頻度分数);
+
+            // Committed again, the one-shot download keeps no interval and is left alone.
+            var logs = Count("select count(*) from Log");
+            Core.Transfer.UpdateTasks(new List<Task>() { kept, download });
+            Assert.Equal(DBNull.Value, Scalar("master.db", "select freq from Tasks where id = " + download.TaskId));
+            Assert.Equal(logs, Count("select count(*) from Log"));
         }
 
         [Fact]
@@ -153,6 +163,24 @@ namespace Tests
             status = Core.Transfer.GetStatus();
             Assert.Same(TransferStatusKind.Stop, status.Kind);
             Assert.True(status.Completed);
+        }
+
+        [Fact]
+        public void RecordsKeepTheirTaskAndNewSizeAndTheRecordDatabaseItsSchema()
+        {
+            ResetData();
+            var record = new TRecord() { TaskID = 7, サーバパス = "repo/x.txt", ローカル絶対パス = "/restore/x.txt", コンピュータ名 = "", アイテム名 = "x.txt", アイテムステータス = ItemEnum.File, ルート種類 = RootEnum.NONE };
+            record.Write();
+            var fetched = TRecord.GetDownload対象データ(ItemEnum.File).Single();
+            Assert.Equal(7L, fetched.TaskID);
+            var date = new DateTime(2026, 12, 1, 10, 0, 0);
+            fetched.Update(5, date);
+            fetched = TRecord.GetDownload対象データ(ItemEnum.File).Single();
+            Assert.Equal(5L, fetched.サイズ);
+            Assert.Equal(date, fetched.更新日時);
+
+            Scalar("transaction.db", "update KeyValueStore set Value = '2' where Key = 'Schema'");
+            Assert.Equal(2L, RecordDbKeyValueStore.GetValueLong(RecordDbKeyValueStore.KeyNameEnum.Schema));
         }
 
         [Fact]

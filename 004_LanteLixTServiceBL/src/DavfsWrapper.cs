@@ -334,14 +334,14 @@ namespace LanteLix.TServiceBL {
         /// <param name="ServerStream"></param>
         /// <returns></returns>
         public static ResultEnum CloseStream(Stream ServerStream) {
-            // A single attempt with no retry. Success from the handler here only means the close
-            // is reported as successful, not that it is tried again.
+            // A single attempt: a closed stream cannot be sent again, so a retry answer from the
+            // handler becomes Skip and the item stays queued for the next pass.
             try {
                 ServerStream.Close();
                 return ResultEnum.Success;
             } catch (Exception e) {
                 var ret = ErrorHandler(e, null, null, null, null, ItemEnum.Dir);
-                return ret;
+                return ret == ResultEnum.Success ? ResultEnum.Skip : ret;
             }
         }
         /// <summary>

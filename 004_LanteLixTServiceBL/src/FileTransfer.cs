@@ -255,8 +255,8 @@ namespace LanteLix.TServiceBL {
                 // File.OpenWrite does not truncate an existing file. The SetLength below cuts off
                 // leftover bytes when the new content is shorter.
                 using (FileStream fs = File.OpenWrite(record.ローカル絶対パス)) {
+                    Stream stream = null;
                     try {
-                        Stream stream = null;
                         var ret = DavfsWrapper.OpenRead(davfs, record.サーバパス, out stream);
                         if (ret == DavfsWrapper.ResultEnum.Success) {
                             int bufsize = (int)TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.UpDownUnitSize);
@@ -281,6 +281,8 @@ namespace LanteLix.TServiceBL {
                         }
                     } finally {
                         fs.Close();
+                        // A stop or a failed read leaves the server stream open; it is closed here.
+                        if (stream != null) stream.Close();
                     }
                 }
             } catch (UnauthorizedAccessException) {
@@ -332,7 +334,7 @@ namespace LanteLix.TServiceBL {
                             int cnt = 0;
                             while (true) {
                                 SpeedWait.Wait処理();
-                                // A stop in mid-upload returns without closing the server stream.
+                                // A stop in mid-upload leaves the server stream to the close below.
                                 if (中断確認()) return DavfsWrapper.ResultEnum.Break;
                                 int n = fs.Read(buf, 0, buf.Length);
                                 if (n == 0) break;
@@ -347,6 +349,11 @@ namespace LanteLix.TServiceBL {
                         }
                     } finally {
                         fs.Close();
+                        // A stop or a failed write leaves the server stream open. Closing it
+                        // unfinished cancels the upload, which the server stream reports by throwing.
+                        if (stream != null) {
+                            try { stream.Close(); } catch (Exception) { }
+                        }
                     }
                 }
             } catch (UnauthorizedAccessException) {

@@ -87,73 +87,84 @@ public class Interop
     public static List<KeyValuePair<Guid, string>> GetKnownFolders()
     {
         var lst = new List<KeyValuePair<Guid, string>>();
-        var ptr = Marshal.AllocHGlobal(520);
+        IntPtr ptr;
         
         // dwFlags 0 and a zero token request the default path for the current user, without
         // creating the folder.
         if (Interop.SHGetKnownFolderPath(KnownFolder.FOLDERID_Desktop, 0, IntPtr.Zero, out ptr) == 0)
         {
-            // The string is copied into managed memory right away, because the next call
-            // overwrites ptr with a new address.
+            // The string is copied into managed memory right away; the shell's copy is then
+            // released with CoTaskMemFree, which takes the null a failed call leaves as well.
             lst.Add(new KeyValuePair<Guid, string>(KnownFolder.FOLDERID_Desktop, Marshal.PtrToStringUni(ptr)));
         }
+        Marshal.FreeCoTaskMem(ptr);
 
         if (Interop.SHGetKnownFolderPath(KnownFolder.FOLDERID_PublicDesktop, 0, IntPtr.Zero, out ptr) == 0)
         {
             lst.Add(new KeyValuePair<Guid, string>(KnownFolder.FOLDERID_PublicDesktop, Marshal.PtrToStringUni(ptr)));
         }
+        Marshal.FreeCoTaskMem(ptr);
 
         if (Interop.SHGetKnownFolderPath(KnownFolder.FOLDERID_Documents, 0, IntPtr.Zero, out ptr) == 0)
         {
             lst.Add(new KeyValuePair<Guid, string>(KnownFolder.FOLDERID_Documents, Marshal.PtrToStringUni(ptr)));
         }
+        Marshal.FreeCoTaskMem(ptr);
 
         if (Interop.SHGetKnownFolderPath(KnownFolder.FOLDERID_PublicDocuments, 0, IntPtr.Zero, out ptr) == 0)
         {
             lst.Add(new KeyValuePair<Guid, string>(KnownFolder.FOLDERID_PublicDocuments, Marshal.PtrToStringUni(ptr)));
         }
+        Marshal.FreeCoTaskMem(ptr);
 
         if (Interop.SHGetKnownFolderPath(KnownFolder.FOLDERID_Pictures, 0, IntPtr.Zero, out ptr) == 0)
         {
             lst.Add(new KeyValuePair<Guid, string>(KnownFolder.FOLDERID_Pictures, Marshal.PtrToStringUni(ptr)));
         }
+        Marshal.FreeCoTaskMem(ptr);
 
         if (Interop.SHGetKnownFolderPath(KnownFolder.FOLDERID_PublicPictures, 0, IntPtr.Zero, out ptr) == 0)
         {
             lst.Add(new KeyValuePair<Guid, string>(KnownFolder.FOLDERID_PublicPictures, Marshal.PtrToStringUni(ptr)));
         }
+        Marshal.FreeCoTaskMem(ptr);
 
         if (Interop.SHGetKnownFolderPath(KnownFolder.FOLDERID_Music, 0, IntPtr.Zero, out ptr) == 0)
         {
             lst.Add(new KeyValuePair<Guid, string>(KnownFolder.FOLDERID_Music, Marshal.PtrToStringUni(ptr)));
         }
+        Marshal.FreeCoTaskMem(ptr);
 
         if (Interop.SHGetKnownFolderPath(KnownFolder.FOLDERID_PublicMusic, 0, IntPtr.Zero, out ptr) == 0)
         {
             lst.Add(new KeyValuePair<Guid, string>(KnownFolder.FOLDERID_PublicMusic, Marshal.PtrToStringUni(ptr)));
         }
+        Marshal.FreeCoTaskMem(ptr);
 
         if (Interop.SHGetKnownFolderPath(KnownFolder.FOLDERID_Videos, 0, IntPtr.Zero, out ptr) == 0)
         {
             lst.Add(new KeyValuePair<Guid, string>(KnownFolder.FOLDERID_Videos, Marshal.PtrToStringUni(ptr)));
         }
+        Marshal.FreeCoTaskMem(ptr);
 
         if (Interop.SHGetKnownFolderPath(KnownFolder.FOLDERID_PublicVideos, 0, IntPtr.Zero, out ptr) == 0)
         {
             lst.Add(new KeyValuePair<Guid, string>(KnownFolder.FOLDERID_PublicVideos, Marshal.PtrToStringUni(ptr)));
         }
+        Marshal.FreeCoTaskMem(ptr);
 
         if (Interop.SHGetKnownFolderPath(KnownFolder.FOLDERID_Downloads, 0, IntPtr.Zero, out ptr) == 0)
         {
             lst.Add(new KeyValuePair<Guid, string>(KnownFolder.FOLDERID_Downloads, Marshal.PtrToStringUni(ptr)));
         }
+        Marshal.FreeCoTaskMem(ptr);
 
         if (Interop.SHGetKnownFolderPath(KnownFolder.FOLDERID_PublicDownloads, 0, IntPtr.Zero, out ptr) == 0)
         {
             lst.Add(new KeyValuePair<Guid, string>(KnownFolder.FOLDERID_PublicDownloads, Marshal.PtrToStringUni(ptr)));
         }
+        Marshal.FreeCoTaskMem(ptr);
 
-        Marshal.FreeHGlobal(ptr);
         return lst;
     }
 }

@@ -25,7 +25,8 @@ public class WebDavResource
 	{
 		get
 		{
-			// Uses the decoded AbsolutePath, so the name carries no host part.
+			// Uses the Uri's AbsolutePath, so the name carries no host part. It stays escaped, as the
+			// server paths do; callers that need the plain name unescape it.
 			Jaldavan.Tuple<string, string> tuple = PathUtil.パスとファイル名を分ける(Rs.Id.Uri.AbsolutePath);
 			return tuple.Value2;
 		}

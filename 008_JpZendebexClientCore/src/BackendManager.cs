@@ -212,15 +212,15 @@ namespace Jp.Zendebex.Client.Core.Backend
                     var errsrc = Model.Kind<ErrorSourceKind>.FromName(httpres.Headers.Get("X-Application-ErrorSource"));
                     if (errsrc == null) errsrc = ErrorSourceKind.Backend;
                     int errcode = (int) httpres.StatusCode;
+                    httpres.Close();
                     throw new Error(errsrc, errcode, "HTTP_PROTOCOL_FAILURE", ex);
                 }
             }
             // The response body is parsed only on success; a body that does not match ResponseType
-            // makes Deserialize throw.
-            var resmsgstm = httpres.GetResponseStream();
-            var resmsg = Deserialize(resmsgstm);
-            resmsgstm.Close();
-            return resmsg;
+            // makes Deserialize throw, and the stream is closed either way.
+            using (var resmsgstm = httpres.GetResponseStream()) {
+                return Deserialize(resmsgstm);
+            }
         }
     }
 

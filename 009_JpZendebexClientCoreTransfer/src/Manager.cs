@@ -694,6 +694,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 						catch
 						{
 							trans.Rollback();
+							throw;
 						}
 					}
 
@@ -785,7 +786,8 @@ namespace Jp.Zendebex.Client.Core.Transfer
 
 					if (!(UpDownkind != task.Direction))
 					{
-						var a = task.IntervalMinutes;
+						// A OneShot task is stored with a NULL freq, as in タスク新規作成.
+						var a = task.Continuity == ContinuityKind.OneShot ? null : task.IntervalMinutes;
 						var b = freq;
 
 						// Nullable comparison: two nulls count as equal, and a null never equals a
@@ -811,7 +813,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 
 						SQLiteParameter p2w = new SQLiteParameter("@freq", DbType.Int64);
 						cmdwrite.Parameters.Add(p2w);
-						p2w.Value = task.IntervalMinutes;
+						p2w.Value = task.Continuity == ContinuityKind.OneShot ? null : task.IntervalMinutes;
 
 						SQLiteParameter p3w = new SQLiteParameter("@UpDownStatus", DbType.Int64);
 						cmdwrite.Parameters.Add(p3w);
@@ -1339,17 +1341,19 @@ namespace Jp.Zendebex.Client.Core.Transfer
 
 						// Only the first matching record is used. With no match, both paths stay
 						// null.
-						SQLiteDataReader rd = cmd.ExecuteReader();
-						if (rd.HasRows)
+						using (SQLiteDataReader rd = cmd.ExecuteReader())
 						{
-							//見つかった場合
-							rd.Read();
-							var r = new GetLogDetailRow();
-							r.LocalPath = rd["LocalPath"] == DBNull.Value ? null : rd["LocalPath"].ToString();
-							r.ServerPath = rd["ServerPath"] == DBNull.Value ? null : rd["ServerPath"].ToString();
-							return r;
+							if (rd.HasRows)
+							{
+								//見つかった場合
+								rd.Read();
+								var r = new GetLogDetailRow();
+								r.LocalPath = rd["LocalPath"] == DBNull.Value ? null : rd["LocalPath"].ToString();
+								r.ServerPath = rd["ServerPath"] == DBNull.Value ? null : rd["ServerPath"].ToString();
+								return r;
+							}
+							return new GetLogDetailRow();
 						}
-						return new GetLogDetailRow();
 					}
 				}
 				finally

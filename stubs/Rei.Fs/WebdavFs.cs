@@ -141,11 +141,12 @@ namespace Rei.Fs.Webdav
 
         /// <summary>
         /// The bytes written are PUT to parent/name when the stream is closed, and the PUT's errors
-        /// surface from Close. size is not needed: the length sent is the count actually written.
+        /// surface from Close. Closed before exactly size bytes were written, the upload is
+        /// cancelled: nothing is sent and Close throws.
         /// </summary>
         public Stream OpenWrite(ResourceId parent, string name, long size)
         {
-            return new PutStream(this, Child(parent, name));
+            return new PutStream(this, Child(parent, name), size);
         }
 
         /// <summary>
@@ -266,13 +267,15 @@ namespace Rei.Fs.Webdav
         {
             private readonly WebdavFs _fs;
             private readonly Uri _uri;
+            private readonly long _size;
             private bool _sent;
 
-            public PutStream(WebdavFs fs, Uri uri)
+            public PutStream(WebdavFs fs, Uri uri, long size)
                 : base(Path.GetTempFileName(), FileMode.Create, FileAccess.ReadWrite, FileShare.None, 81920, FileOptions.DeleteOnClose)
             {
                 _fs = fs;
                 _uri = uri;
+                _size = size;
             }
 
             protected override void Dispose(bool disposing)
@@ -282,6 +285,7 @@ namespace Rei.Fs.Webdav
                     if (disposing && !_sent)
                     {
                         _sent = true;
+                        if (Length != _size) throw new IOException("The upload was cancelled: " + Length + " of " + _size + " bytes written.");
                         HttpWebRequest request = _fs.Create("PUT", _uri);
                         request.ContentLength = Length;
                         request.AllowWriteStreamBuffering = false;

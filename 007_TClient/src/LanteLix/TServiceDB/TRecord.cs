@@ -393,7 +393,8 @@ namespace LanteLix.TServiceDB
             rec.アイテム名 = (string)reader["name"];
             rec.アイテムステータス = (ItemEnum)reader["status"];
             rec.サイズ = reader["size"] == DBNull.Value ? (long?)null : (long)reader["size"];
-            // TaskID and 削除フラグ are not read here, so fetched records keep null and false for them.
+            rec.TaskID = reader["TaskId"] == DBNull.Value ? (long?)null : (long)reader["TaskId"];
+            // 削除フラグ is not read here, so fetched records keep false for it.
             rec.更新日時 = reader["Updatedate"] == DBNull.Value ? (DateTime?)null : (DateTime)reader["Updatedate"];
 
 			rec.処理対象フラグ = (bool)reader["procflag"];
@@ -718,17 +719,15 @@ namespace LanteLix.TServiceDB
                     db.Open();
                     using (SQLiteCommand cmd = db.CreateCommand())
                     {
-                        // A column that is null in the object stays null here even when a value is
-                        // passed, yet the properties below take the new values either way.
                         cmd.CommandText = "update record set size=@size, updatedate=@updatedate where id = @id";
 
                         var parameterSType = new SQLiteParameter("@size", DbType.Int64);
                         cmd.Parameters.Add(parameterSType);
-                        parameterSType.Value = this.サイズ == null ? DBNull.Value : (object)aサイズ;
+                        parameterSType.Value = aサイズ;
 
                         var parameterUpType = new SQLiteParameter("@updatedate", DbType.DateTime);
                         cmd.Parameters.Add(parameterUpType);
-                        parameterUpType.Value = this.更新日時 == null ? DBNull.Value : (object)a更新日時;
+                        parameterUpType.Value = a更新日時;
 
                         var parameterId = new SQLiteParameter("@id", DbType.Int64);
                         cmd.Parameters.Add(parameterId);

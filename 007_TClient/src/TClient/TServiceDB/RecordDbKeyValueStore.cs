@@ -7,8 +7,8 @@ using TServiceCommon;
 namespace TClient.TServiceDB
 {
     /// <summary>
-    /// Despite its name, this reads the settings database (ConStrSetting), the same KeyValueStore
-    /// table TKeyValueStore uses.
+    /// Reads the KeyValueStore table of the record database (ConStrRecord), which holds its own
+    /// Schema number.
     /// </summary>
     public class RecordDbKeyValueStore
     {
@@ -21,7 +21,7 @@ namespace TClient.TServiceDB
         {
             const string Sql = @"select Value from KeyValueStore where Key=@key";
 
-            using (var conn = new SQLiteConnection(CoreProxyWrapper.ConStrSetting))
+            using (var conn = new SQLiteConnection(CoreProxyWrapper.ConStrRecord))
             {
                 try
                 {

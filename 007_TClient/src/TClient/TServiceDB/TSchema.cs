@@ -48,10 +48,9 @@ namespace TClient.TServiceDB
         /// </summary>
         public static void ShcemaRecordUpdate(long PrgSchema)
         {
-            // Reads the Record database's schema number but hands it to the same step routine the
-            // settings update uses.
+            // Reads the Record database's schema number and runs the Record step routine.
             long schema = RecordDbKeyValueStore.GetValueLong(RecordDbKeyValueStore.KeyNameEnum.Schema);
-            VupSetting(schema, PrgSchema);
+            VupRecord(schema, PrgSchema);
         }
             
         /// <summary>
