@@ -57,17 +57,17 @@ namespace Jp.Zendebex.Client.Core
                 // Only copies in the same session are closed, and never this process itself.
                 if (process.SessionId == current.SessionId && process.Id != current.Id)
                 {
-                    Jp.Zendebex.Client.Core.User32.EnumWindowsCallback callback = (handle, parameter) =>
+                    User32.EnumWindowsCallback callback = (handle, parameter) =>
                         {
                             var ownerProcessId = 0;
-                            Jp.Zendebex.Client.Core.User32.GetWindowThreadProcessId(handle, ref ownerProcessId);
+                            User32.GetWindowThreadProcessId(handle, ref ownerProcessId);
                             if (ownerProcessId != process.Id) return true;
                             // Message 16 is WM_CLOSE, sent to every window owned by the process,
                             // asking it to close normally.
-                            Jp.Zendebex.Client.Core.User32.SendMessage(handle, 16, 0, 0);
+                            User32.SendMessage(handle, 16, 0, 0);
                             return true;
                         };
-                    Jp.Zendebex.Client.Core.User32.EnumWindows(callback, 0);
+                    User32.EnumWindows(callback, 0);
                     if (!process.WaitForExit(timeout)) return false;
                 }
             }
