@@ -20,9 +20,9 @@ namespace Jp.Zendebex.Client.Core
             return System.IO.Path.Combine(Core.BinaryPath, kind.BinaryName);
         }
 
-        public Process Launch(ProcessKind type, params string[] arguments)
+        public Process Launch(ProcessKind kind, params string[] arguments)
         {
-            var startInfo = new ProcessStartInfo(GetBinaryPath(type));
+            var startInfo = new ProcessStartInfo(GetBinaryPath(kind));
             var argumentsBuffer = new StringBuilder();
             foreach (var argument in arguments)
             {
