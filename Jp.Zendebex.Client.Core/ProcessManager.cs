@@ -32,8 +32,7 @@ namespace Jp.Zendebex.Client.Core
                         // Doubling the run keeps it literal, so a\" becomes a\\\" once the quote
                         // has its own escape, and a trailing a\ becomes a\\ before the closing
                         // quote.
-                        var newValue = new String('\\', match.Value.Length);
-                        return newValue + match.Value;
+                        return new String('\\', match.Value.Length) + match.Value;
                     }));
                 argumentsBuffer.Append('"');
                 argumentsBuffer.Append(' ');
