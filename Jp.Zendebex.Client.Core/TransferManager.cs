@@ -17,7 +17,7 @@ namespace Jp.Zendebex.Client.Core
         public abstract SpeedKind GetSpeed();
         public abstract void UpdateSpeed(SpeedKind kind);
         public abstract TransferStatus GetStatus();
-        public abstract void UpdateTasks(IList<Jp.Zendebex.Client.Core.Model.Task> tasks);
+        public abstract void UpdateTasks(IList<Task> tasks);
 
         public abstract IList<TransferLog> GetLogs(IList<TransferLogKind> kinds, DateTime? updatedAtFrom,
             DateTime? updatedAtTo, Boolean newerFirst, Int64 offset, Int64 limit);
