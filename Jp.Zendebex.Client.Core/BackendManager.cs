@@ -133,7 +133,7 @@ namespace Jp.Zendebex.Client.Core.Backend
         {
             // UTF-8 without a byte order mark, so the posted body starts directly with the XML
             // declaration.
-            _encoding = new System.Text.UTF8Encoding(false);
+            _encoding = new UTF8Encoding(false);
             _namespaces = new System.Xml.Serialization.XmlSerializerNamespaces();
             // An empty prefix mapped to an empty namespace keeps the serializer from adding the
             // xsi and xsd namespace declarations to the root element.
@@ -209,7 +209,7 @@ namespace Jp.Zendebex.Client.Core.Backend
                     // the error code and the error-source header says which side failed; a missing
                     // or unknown header counts as Backend.
                     httpres = (HttpWebResponse) ex.Response;
-                    var errsrc = Model.Kind<ErrorSourceKind>.FromName(httpres.Headers.Get("X-Application-ErrorSource"));
+                    var errsrc = Kind<ErrorSourceKind>.FromName(httpres.Headers.Get("X-Application-ErrorSource"));
                     if (errsrc == null) errsrc = ErrorSourceKind.Backend;
                     int errcode = (int) httpres.StatusCode;
                     httpres.Close();
