@@ -105,8 +105,7 @@ namespace Jp.Zendebex.Client.Core
 
         public IList<Repository> RepositoryList()
         {
-            var list = new List<Repository>();
-            return list;
+            return new List<Repository>();
         }
 
         public ErrorReaction ErrorReport(int errorCode)
