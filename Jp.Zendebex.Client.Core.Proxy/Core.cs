@@ -190,7 +190,7 @@ namespace Jp.Zendebex.Client.Core.Proxy {
                 reaction.Silent = false;
                 return reaction;
             }
-            var rawReaction = _handleTransferError.Invoke((errorCode));
+            var rawReaction = _handleTransferError.Invoke(errorCode);
             // Throws KeyNotFoundException if the main client returns a kind not added to the map.
             reaction.Kind = _errorReactionKindMap[_transferErrorReactionKind.Apply(rawReaction)];
             reaction.Silent = _transferErrorReactionSilent.Apply(rawReaction);
