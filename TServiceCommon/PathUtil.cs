@@ -9,7 +9,7 @@ namespace TServiceCommon
 
         /// <summary>
         /// Splits a slash-separated path into folder and last segment, e.g. "a/b/c.txt" gives
-        /// ("a/b", "c.txt") and "a/b/" gives ("a", "b").
+        /// ("a/b/", "c.txt") and "a/b/" gives ("a/", "b").
         /// </summary>
         public static Jaldavan.Tuple<string, string> パスとファイル名を分ける(string path)
         {
@@ -46,8 +46,7 @@ namespace TServiceCommon
             }
             else
             {
-                var n = path;
-                return new Jaldavan.Tuple<string, string>("", n);
+                return new Jaldavan.Tuple<string, string>("", path);
             }
         }
     }
