@@ -27,10 +27,10 @@ namespace TServiceCommon
         {
             get 
             {
-                var credential = Core.Account;
-                if (credential == null)
+                var account = Core.Account;
+                if (account == null)
                     return null;
-                return credential.Node;
+                return account.Node;
             }
         }
 
@@ -38,12 +38,12 @@ namespace TServiceCommon
         {
             get
             {
-                var credential = Core.Account;
-                if (credential == null)
+                var account = Core.Account;
+                if (account == null)
                     return null;
-                if (credential.Credential == null)
+                if (account.Credential == null)
                     return null;
-                string auth = credential.Credential;
+                string auth = account.Credential;
                 // The header must be longer than the six-character "Basic " scheme prefix; the
                 // prefix match ignores case.
                 if (auth.Length <= 6)
@@ -62,12 +62,12 @@ namespace TServiceCommon
         {
             get
             {
-                var credential = Core.Account;
-                if (credential == null)
+                var account = Core.Account;
+                if (account == null)
                     return null;
-                if (credential.Credential == null)
+                if (account.Credential == null)
                     return null;
-                string auth = credential.Credential;
+                string auth = account.Credential;
                 if (auth.Length <= 6)
                     return null;
                 if (auth.Substring(0, 6).ToUpper() != "BASIC ")
