@@ -152,10 +152,9 @@ namespace Jp.Zendebex.Client.Core.Transfer
 			var DbVer = DBSchema(dbpath);
 			for (long i = DbVer; i < PrgSchema; i++)
 			{
-				var baseValue = i;
-				if (baseValue <= SCHEMA_MAX_VERSION && baseValue >= SCHEMA_MIN_VERSION)
+				if (i <= SCHEMA_MAX_VERSION && i >= SCHEMA_MIN_VERSION)
 				{
-					switch (baseValue - 1)
+					switch (i - 1)
 					{
 						case SCHEMA1toSCHEMA2:
 							break;
@@ -175,10 +174,9 @@ namespace Jp.Zendebex.Client.Core.Transfer
 			var DbVer = DBSchema(dbpath);
 			for (long i = DbVer; i < PrgSchema; i++)
 			{
-				var baseValue = i;
-				if (baseValue <= SCHEMA_MAX_VERSION && baseValue >= SCHEMA_MIN_VERSION)
+				if (i <= SCHEMA_MAX_VERSION && i >= SCHEMA_MIN_VERSION)
 				{
-					switch (baseValue - 1)
+					switch (i - 1)
 					{
 						case SCHEMA1toSCHEMA2:
 							break;
