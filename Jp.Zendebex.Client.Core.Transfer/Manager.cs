@@ -121,13 +121,9 @@ namespace Jp.Zendebex.Client.Core.Transfer
 			// スキーマの更新
 			// コア上のスキーマと比較して
 			// 古かったらスキーマ更新処理を呼ぶ
-			var cdvstr = this.Core.CurrentDatabaseVersion.ToString();
 			{
-				// The version comes from its string form. If it does not parse as a long, no
-				// schema step runs.
-				long v = 1L; //default
+				long v = this.Core.CurrentDatabaseVersion;
 
-				if (long.TryParse(cdvstr, out v))
 				{
 					{
 						var localDatabase = Path.Combine(Core.CurrentDatabasePath, MasterDatabase);
