@@ -84,7 +84,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 				("Jp.Zendebex.Client.Core.Transfer.Resources.transaction.db")
 				)
 				{
-					using (FileStream fs = File.Open(tsPath, System.IO.FileMode.Create))
+					using (FileStream fs = File.Open(tsPath, FileMode.Create))
 					{
 						// The whole resource is read into memory and written in one call.
 						byte[] buf = new byte[st.Length];
@@ -109,7 +109,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 				("Jp.Zendebex.Client.Core.Transfer.Resources.master.db")
 				)
 				{
-					using (FileStream fs = File.Open(mPath, System.IO.FileMode.Create))
+					using (FileStream fs = File.Open(mPath, FileMode.Create))
 					{
 						byte[] buf = new byte[st.Length];
 						st.Read(buf, 0, (int)st.Length);
@@ -282,13 +282,13 @@ namespace Jp.Zendebex.Client.Core.Transfer
 						switch (value)
 						{
 							case SpeedEnum.Fast:
-								return Model.SpeedKind.Fast;
+								return SpeedKind.Fast;
 							case SpeedEnum.Middle:
-								return Model.SpeedKind.Middle;
+								return SpeedKind.Middle;
 							case SpeedEnum.Slow:
-								return Model.SpeedKind.Slow;
+								return SpeedKind.Slow;
 							case SpeedEnum.VerySlow:
-								return Model.SpeedKind.VerySlow;
+								return SpeedKind.VerySlow;
 							default:
 								throw new ArgumentOutOfRangeException();
 						}
