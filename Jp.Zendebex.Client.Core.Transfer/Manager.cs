@@ -233,13 +233,10 @@ namespace Jp.Zendebex.Client.Core.Transfer
 						cmd.Parameters.Add(p1);
 						p1.Value = "Break";
 
-						var a = cmd.ExecuteScalar();
-						var b = Convert.ToInt32(a);
+						var value = cmd.ExecuteScalar();
 						// Break=0 means working. SuspendWork writes 1 and ResumeWork writes 0, and
 						// a missing value converts to 0.
-						bool result = b == 0 ? true : false;
-
-						return result;
+						return Convert.ToInt32(value) == 0;
 					}
 				}
 				finally
