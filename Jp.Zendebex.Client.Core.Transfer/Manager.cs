@@ -382,7 +382,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 				{
 					conn.Open();
 					long TransferMaxLogID;
-					long UploadTaskMaxLogID;
+					long UpdateTaskMaxLogID;
 					using (SQLiteCommand cmd = conn.CreateCommand())
 					{
 						cmd.CommandText = "select Value from KeyValueStore where Key=@Key";
@@ -392,7 +392,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 						p1.Value = "UpdateTaskMaxLogID";
 
 						var r = (string)cmd.ExecuteScalar();
-						UploadTaskMaxLogID = Convert.ToInt64(r);
+						UpdateTaskMaxLogID = Convert.ToInt64(r);
 					}
 
 					using (SQLiteCommand cmd = conn.CreateCommand())
@@ -447,7 +447,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 									// Completed is true when the last log written by Logの追加
 									// (UpdateTaskMaxLogID) matches TransferMaxLogID, so any later
 									// CommitTask makes it false until that second key catches up.
-									s.Completed = (UploadTaskMaxLogID == TransferMaxLogID) ? true : false;
+									s.Completed = UpdateTaskMaxLogID == TransferMaxLogID;
 									s.Prepared = (long)reader["max"];
 									s.Transfered = (long)reader["count"];
 
