@@ -500,7 +500,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 						var key = k.Name;
 						var path = em.GetKnownFolderPath(k);
 						//insert or update が同時にできないのでupdateして、無かったらインサートを行うようにしている
-						bool insertFlag = false;
+						bool rowExists = false;
 						// Existence is checked first, then either an update or an insert is
 						// chosen.
 						using (var cmd = conn.CreateCommand())
@@ -515,7 +515,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 							{
 								if (reader.HasRows)
 								{
-									insertFlag = true;   //個数1以上
+									rowExists = true;   //個数1以上
 								}
 							}
 
@@ -524,7 +524,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 
 						using (var cmd = conn.CreateCommand())
 						{
-							if (insertFlag)
+							if (rowExists)
 							{
 								cmd.CommandText = "update SpecialFolders set value=@value where key=@key";
 							}
