@@ -778,13 +778,12 @@ namespace Jp.Zendebex.Client.Core.Transfer
 					if (!(UpDownkind != task.Direction))
 					{
 						// A OneShot task is stored with a NULL freq, as in タスク新規作成.
-						var a = task.Continuity == ContinuityKind.OneShot ? null : task.IntervalMinutes;
-						var b = freq;
+						var taskFreq = task.Continuity == ContinuityKind.OneShot ? null : task.IntervalMinutes;
 
 						// Nullable comparison: two nulls count as equal, and a null never equals a
 						// number. Direction, interval and repository must all match to skip the
 						// update.
-						if (!(a != b) && a.HasValue == b.HasValue && !(repositoryId != task.RepositoryId))
+						if (!(taskFreq != freq) && taskFreq.HasValue == freq.HasValue && !(repositoryId != task.RepositoryId))
 						{
 							//更新の必要がない
 							return 既存タスクの処理ResultEnum.更新不要;
