@@ -894,29 +894,29 @@ namespace Jp.Zendebex.Client.Core.Transfer
 			}
 		}
 
-		static string Kindからの変換(LocationKind pathname, string LocalPath)
+		static string Kindからの変換(LocationKind kind, string LocalPath)
 		{
-			if (pathname == LocationKind.Desktop)
+			if (kind == LocationKind.Desktop)
 			{
 				return "**Desktop";
 			}
-			else if (pathname == LocationKind.Document)
+			else if (kind == LocationKind.Document)
 			{
 				return "**Documents";
 			}
-			else if (pathname == LocationKind.Picture)
+			else if (kind == LocationKind.Picture)
 			{
 				return "**Pictures";
 			}
-			else if (pathname == LocationKind.Music)
+			else if (kind == LocationKind.Music)
 			{
 				return "**Musics";
 			}
-			else if (pathname == LocationKind.Video)
+			else if (kind == LocationKind.Video)
 			{
 				return "**Videos";
 			}
-			else if (pathname == LocationKind.Download)
+			else if (kind == LocationKind.Download)
 			{
 				return "**Downloads";
 			}
