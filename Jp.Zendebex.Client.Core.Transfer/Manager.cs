@@ -1456,8 +1456,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 							}
 
 							// その他
-							const long サーバーエラー = 13;
-							if ((long)rd["Status"] == サーバーエラー)
+							if ((long)rd["Status"] == (long)StatusEnum.サーバーエラー)
 							{
 								if (rd["Message"] == DBNull.Value)
 								{
