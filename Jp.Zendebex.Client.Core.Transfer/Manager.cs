@@ -1366,7 +1366,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 
 					using (SQLiteCommand cmd = conn.CreateCommand())
 					{
-						var a = KindsToString(kinds);
+						var statuses = KindsToString(kinds);
 						var sb = new StringBuilder(2000);
 
 						//Logの最初のプライマリーキーを出力する
@@ -1393,9 +1393,9 @@ namespace Jp.Zendebex.Client.Core.Transfer
 
 						// If no requested kind maps to a status, no status filter is added and
 						// every status is returned.
-						if (!string.IsNullOrEmpty(a.Trim()))
+						if (!string.IsNullOrEmpty(statuses.Trim()))
 						{
-							sb.Append(" and status in (" + a + ")");
+							sb.Append(" and status in (" + statuses + ")");
 						}
 						sb.Append(" group by RecordID ) as a inner join LogDetail on a.id=LogDetail.id ");
 
@@ -1449,10 +1449,10 @@ namespace Jp.Zendebex.Client.Core.Transfer
 							{
 								// Each row with a RecordId opens its own connection to the
 								// transaction database to fetch its paths.
-								var dda = GetLogDetail((long)rd["RecordId"]);
+								var detail = GetLogDetail((long)rd["RecordId"]);
 
-								ret.LocalPath = dda.LocalPath;
-								ret.RepositoryUrl = dda.ServerPath;
+								ret.LocalPath = detail.LocalPath;
+								ret.RepositoryUrl = detail.ServerPath;
 							}
 
 							// その他
