@@ -1555,9 +1555,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 				cmd.Parameters.Add(p3);
 				p3.Value = "CommitTask";
 
-				var lastid = (long)cmd.ExecuteScalar();
-
-				logid = lastid;
+				logid = (long)cmd.ExecuteScalar();
 			}
 
 
