@@ -1011,7 +1011,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 
 
 		// 無いのを受け取ったら例外にする
-		static List<StatusTransferTableRow> _StatusKindCacheTable = new List<StatusTransferTableRow>
+		static List<StatusTransferTableRow> _StatusKindTable = new List<StatusTransferTableRow>
 		{
 			new StatusTransferTableRow
 			{
@@ -1490,15 +1490,15 @@ namespace Jp.Zendebex.Client.Core.Transfer
 
 		private static TransferLogKind StatusEnumToTransferLogKind(StatusEnum value)
 		{
-			foreach (var a in _StatusKindCacheTable)
+			foreach (var row in _StatusKindTable)
 			{
-				if (a.StatusEnum == value)
+				if (row.StatusEnum == value)
 				{
-					return a.TransferLogKind;
+					return row.TransferLogKind;
 				}
 			}
 
-			// Any status missing from _StatusKindCacheTable throws, so every new StatusEnum value
+			// Any status missing from _StatusKindTable throws, so every new StatusEnum value
 			// needs a row in that table.
 			throw new ArgumentOutOfRangeException("value");
 		}
@@ -1513,13 +1513,13 @@ namespace Jp.Zendebex.Client.Core.Transfer
 		{
 			var sb = new CommaStringBuilder();
 
-			foreach (var a in _StatusKindCacheTable)
+			foreach (var row in _StatusKindTable)
 			{
-				foreach (var b in kinds)
+				foreach (var kind in kinds)
 				{
-					if (a.TransferLogKind == b)
+					if (row.TransferLogKind == kind)
 					{
-						sb.Append((long)a.StatusEnum);
+						sb.Append((long)row.StatusEnum);
 					}
 				}
 			}
