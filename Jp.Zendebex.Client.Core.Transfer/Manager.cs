@@ -1210,23 +1210,23 @@ namespace Jp.Zendebex.Client.Core.Transfer
 			}
 		}
 
-		private static SpeedEnum SpeedKind2SpeedEnum(SpeedKind ss)
+		private static SpeedEnum SpeedKind2SpeedEnum(SpeedKind kind)
 		{
 			// A SpeedKind not listed below is stored as Fast.
 			var mode = SpeedEnum.Fast;
-			if (ss == SpeedKind.Fast)
+			if (kind == SpeedKind.Fast)
 			{
 				mode = SpeedEnum.Fast;
 			}
-			else if (ss == SpeedKind.Middle)
+			else if (kind == SpeedKind.Middle)
 			{
 				mode = SpeedEnum.Middle;
 			}
-			else if (ss == SpeedKind.Slow)
+			else if (kind == SpeedKind.Slow)
 			{
 				mode = SpeedEnum.Slow;
 			}
-			else if (ss == SpeedKind.VerySlow)
+			else if (kind == SpeedKind.VerySlow)
 			{
 				mode = SpeedEnum.VerySlow;
 			}
