@@ -961,11 +961,11 @@ namespace Jp.Zendebex.Client.Core.Transfer
 		private static List<string> Task変数からの取り出し(IEnumerable<Location> loc)
 		{
 			var ret = new List<string>();
-			foreach (var t in loc)
+			foreach (var location in loc)
 			{
 				// Special folder kinds become "**Desktop" and similar, so LocalPath is ignored for
 				// them; other kinds use LocalPath.
-				ret.Add(Kindからの変換(t.Kind, t.LocalPath) + "," + t.RepositoryPath);
+				ret.Add(Kindからの変換(location.Kind, location.LocalPath) + "," + location.RepositoryPath);
 			}
 
 			ret.Sort();
