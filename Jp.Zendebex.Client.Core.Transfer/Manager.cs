@@ -84,7 +84,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 				("Jp.Zendebex.Client.Core.Transfer.Resources.transaction.db")
 				)
 				{
-					using (FileStream fs = File.Open(tsPath, System.IO.FileMode.Create))
+					using (FileStream fs = File.Open(tsPath, FileMode.Create))
 					{
 						// The whole resource is read into memory and written in one call.
 						byte[] buf = new byte[st.Length];
@@ -109,7 +109,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 				("Jp.Zendebex.Client.Core.Transfer.Resources.master.db")
 				)
 				{
-					using (FileStream fs = File.Open(mPath, System.IO.FileMode.Create))
+					using (FileStream fs = File.Open(mPath, FileMode.Create))
 					{
 						byte[] buf = new byte[st.Length];
 						st.Read(buf, 0, (int)st.Length);
@@ -121,13 +121,9 @@ namespace Jp.Zendebex.Client.Core.Transfer
 			// スキーマの更新
 			// コア上のスキーマと比較して
 			// 古かったらスキーマ更新処理を呼ぶ
-			var cdvstr = this.Core.CurrentDatabaseVersion.ToString();
 			{
-				// The version comes from its string form. If it does not parse as a long, no
-				// schema step runs.
-				long v = 1L; //default
+				long v = this.Core.CurrentDatabaseVersion;
 
-				if (long.TryParse(cdvstr, out v))
 				{
 					{
 						var localDatabase = Path.Combine(Core.CurrentDatabasePath, MasterDatabase);
@@ -152,10 +148,9 @@ namespace Jp.Zendebex.Client.Core.Transfer
 			var DbVer = DBSchema(dbpath);
 			for (long i = DbVer; i < PrgSchema; i++)
 			{
-				var baseValue = i;
-				if (baseValue <= SCHEMA_MAX_VERSION && baseValue >= SCHEMA_MIN_VERSION)
+				if (i <= SCHEMA_MAX_VERSION && i >= SCHEMA_MIN_VERSION)
 				{
-					switch (baseValue - 1)
+					switch (i - 1)
 					{
 						case SCHEMA1toSCHEMA2:
 							break;
@@ -175,10 +170,9 @@ namespace Jp.Zendebex.Client.Core.Transfer
 			var DbVer = DBSchema(dbpath);
 			for (long i = DbVer; i < PrgSchema; i++)
 			{
-				var baseValue = i;
-				if (baseValue <= SCHEMA_MAX_VERSION && baseValue >= SCHEMA_MIN_VERSION)
+				if (i <= SCHEMA_MAX_VERSION && i >= SCHEMA_MIN_VERSION)
 				{
-					switch (baseValue - 1)
+					switch (i - 1)
 					{
 						case SCHEMA1toSCHEMA2:
 							break;
@@ -239,13 +233,10 @@ namespace Jp.Zendebex.Client.Core.Transfer
 						cmd.Parameters.Add(p1);
 						p1.Value = "Break";
 
-						var a = cmd.ExecuteScalar();
-						var b = Convert.ToInt32(a);
+						var value = cmd.ExecuteScalar();
 						// Break=0 means working. SuspendWork writes 1 and ResumeWork writes 0, and
 						// a missing value converts to 0.
-						bool result = b == 0 ? true : false;
-
-						return result;
+						return Convert.ToInt32(value) == 0;
 					}
 				}
 				finally
@@ -288,13 +279,13 @@ namespace Jp.Zendebex.Client.Core.Transfer
 						switch (value)
 						{
 							case SpeedEnum.Fast:
-								return Model.SpeedKind.Fast;
+								return SpeedKind.Fast;
 							case SpeedEnum.Middle:
-								return Model.SpeedKind.Middle;
+								return SpeedKind.Middle;
 							case SpeedEnum.Slow:
-								return Model.SpeedKind.Slow;
+								return SpeedKind.Slow;
 							case SpeedEnum.VerySlow:
-								return Model.SpeedKind.VerySlow;
+								return SpeedKind.VerySlow;
 							default:
 								throw new ArgumentOutOfRangeException();
 						}
@@ -391,7 +382,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 				{
 					conn.Open();
 					long TransferMaxLogID;
-					long UploadTaskMaxLogID;
+					long UpdateTaskMaxLogID;
 					using (SQLiteCommand cmd = conn.CreateCommand())
 					{
 						cmd.CommandText = "select Value from KeyValueStore where Key=@Key";
@@ -401,7 +392,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 						p1.Value = "UpdateTaskMaxLogID";
 
 						var r = (string)cmd.ExecuteScalar();
-						UploadTaskMaxLogID = Convert.ToInt64(r);
+						UpdateTaskMaxLogID = Convert.ToInt64(r);
 					}
 
 					using (SQLiteCommand cmd = conn.CreateCommand())
@@ -456,7 +447,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 									// Completed is true when the last log written by Logの追加
 									// (UpdateTaskMaxLogID) matches TransferMaxLogID, so any later
 									// CommitTask makes it false until that second key catches up.
-									s.Completed = (UploadTaskMaxLogID == TransferMaxLogID) ? true : false;
+									s.Completed = UpdateTaskMaxLogID == TransferMaxLogID;
 									s.Prepared = (long)reader["max"];
 									s.Transfered = (long)reader["count"];
 
@@ -509,7 +500,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 						var key = k.Name;
 						var path = em.GetKnownFolderPath(k);
 						//insert or update が同時にできないのでupdateして、無かったらインサートを行うようにしている
-						bool insertFlag = false;
+						bool rowExists = false;
 						// Existence is checked first, then either an update or an insert is
 						// chosen.
 						using (var cmd = conn.CreateCommand())
@@ -524,7 +515,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 							{
 								if (reader.HasRows)
 								{
-									insertFlag = true;   //個数1以上
+									rowExists = true;   //個数1以上
 								}
 							}
 
@@ -533,7 +524,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 
 						using (var cmd = conn.CreateCommand())
 						{
-							if (insertFlag)
+							if (rowExists)
 							{
 								cmd.CommandText = "update SpecialFolders set value=@value where key=@key";
 							}
@@ -787,13 +778,12 @@ namespace Jp.Zendebex.Client.Core.Transfer
 					if (!(UpDownkind != task.Direction))
 					{
 						// A OneShot task is stored with a NULL freq, as in タスク新規作成.
-						var a = task.Continuity == ContinuityKind.OneShot ? null : task.IntervalMinutes;
-						var b = freq;
+						var taskFreq = task.Continuity == ContinuityKind.OneShot ? null : task.IntervalMinutes;
 
 						// Nullable comparison: two nulls count as equal, and a null never equals a
 						// number. Direction, interval and repository must all match to skip the
 						// update.
-						if (!(a != b) && a.HasValue == b.HasValue && !(repositoryId != task.RepositoryId))
+						if (!(taskFreq != freq) && taskFreq.HasValue == freq.HasValue && !(repositoryId != task.RepositoryId))
 						{
 							//更新の必要がない
 							return 既存タスクの処理ResultEnum.更新不要;
@@ -904,29 +894,29 @@ namespace Jp.Zendebex.Client.Core.Transfer
 			}
 		}
 
-		static string Kindからの変換(LocationKind pathname, string LocalPath)
+		static string Kindからの変換(LocationKind kind, string LocalPath)
 		{
-			if (pathname == LocationKind.Desktop)
+			if (kind == LocationKind.Desktop)
 			{
 				return "**Desktop";
 			}
-			else if (pathname == LocationKind.Document)
+			else if (kind == LocationKind.Document)
 			{
 				return "**Documents";
 			}
-			else if (pathname == LocationKind.Picture)
+			else if (kind == LocationKind.Picture)
 			{
 				return "**Pictures";
 			}
-			else if (pathname == LocationKind.Music)
+			else if (kind == LocationKind.Music)
 			{
 				return "**Musics";
 			}
-			else if (pathname == LocationKind.Video)
+			else if (kind == LocationKind.Video)
 			{
 				return "**Videos";
 			}
-			else if (pathname == LocationKind.Download)
+			else if (kind == LocationKind.Download)
 			{
 				return "**Downloads";
 			}
@@ -971,11 +961,11 @@ namespace Jp.Zendebex.Client.Core.Transfer
 		private static List<string> Task変数からの取り出し(IEnumerable<Location> loc)
 		{
 			var ret = new List<string>();
-			foreach (var t in loc)
+			foreach (var location in loc)
 			{
 				// Special folder kinds become "**Desktop" and similar, so LocalPath is ignored for
 				// them; other kinds use LocalPath.
-				ret.Add(Kindからの変換(t.Kind, t.LocalPath) + "," + t.RepositoryPath);
+				ret.Add(Kindからの変換(location.Kind, location.LocalPath) + "," + location.RepositoryPath);
 			}
 
 			ret.Sort();
@@ -1021,7 +1011,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 
 
 		// 無いのを受け取ったら例外にする
-		static List<StatusTransferTableRow> _StatusKindCacheTable = new List<StatusTransferTableRow>
+		static List<StatusTransferTableRow> _StatusKindTable = new List<StatusTransferTableRow>
 		{
 			new StatusTransferTableRow
 			{
@@ -1220,23 +1210,23 @@ namespace Jp.Zendebex.Client.Core.Transfer
 			}
 		}
 
-		private static SpeedEnum SpeedKind2SpeedEnum(SpeedKind ss)
+		private static SpeedEnum SpeedKind2SpeedEnum(SpeedKind kind)
 		{
 			// A SpeedKind not listed below is stored as Fast.
 			var mode = SpeedEnum.Fast;
-			if (ss == SpeedKind.Fast)
+			if (kind == SpeedKind.Fast)
 			{
 				mode = SpeedEnum.Fast;
 			}
-			else if (ss == SpeedKind.Middle)
+			else if (kind == SpeedKind.Middle)
 			{
 				mode = SpeedEnum.Middle;
 			}
-			else if (ss == SpeedKind.Slow)
+			else if (kind == SpeedKind.Slow)
 			{
 				mode = SpeedEnum.Slow;
 			}
-			else if (ss == SpeedKind.VerySlow)
+			else if (kind == SpeedKind.VerySlow)
 			{
 				mode = SpeedEnum.VerySlow;
 			}
@@ -1376,7 +1366,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 
 					using (SQLiteCommand cmd = conn.CreateCommand())
 					{
-						var a = KindsToString(kinds);
+						var statuses = KindsToString(kinds);
 						var sb = new StringBuilder(2000);
 
 						//Logの最初のプライマリーキーを出力する
@@ -1403,9 +1393,9 @@ namespace Jp.Zendebex.Client.Core.Transfer
 
 						// If no requested kind maps to a status, no status filter is added and
 						// every status is returned.
-						if (!string.IsNullOrEmpty(a.Trim()))
+						if (!string.IsNullOrEmpty(statuses.Trim()))
 						{
-							sb.Append(" and status in (" + a + ")");
+							sb.Append(" and status in (" + statuses + ")");
 						}
 						sb.Append(" group by RecordID ) as a inner join LogDetail on a.id=LogDetail.id ");
 
@@ -1459,15 +1449,14 @@ namespace Jp.Zendebex.Client.Core.Transfer
 							{
 								// Each row with a RecordId opens its own connection to the
 								// transaction database to fetch its paths.
-								var dda = GetLogDetail((long)rd["RecordId"]);
+								var detail = GetLogDetail((long)rd["RecordId"]);
 
-								ret.LocalPath = dda.LocalPath;
-								ret.RepositoryUrl = dda.ServerPath;
+								ret.LocalPath = detail.LocalPath;
+								ret.RepositoryUrl = detail.ServerPath;
 							}
 
 							// その他
-							const long サーバーエラー = 13;
-							if ((long)rd["Status"] == サーバーエラー)
+							if ((long)rd["Status"] == (long)StatusEnum.サーバーエラー)
 							{
 								if (rd["Message"] == DBNull.Value)
 								{
@@ -1501,15 +1490,15 @@ namespace Jp.Zendebex.Client.Core.Transfer
 
 		private static TransferLogKind StatusEnumToTransferLogKind(StatusEnum value)
 		{
-			foreach (var a in _StatusKindCacheTable)
+			foreach (var row in _StatusKindTable)
 			{
-				if (a.StatusEnum == value)
+				if (row.StatusEnum == value)
 				{
-					return a.TransferLogKind;
+					return row.TransferLogKind;
 				}
 			}
 
-			// Any status missing from _StatusKindCacheTable throws, so every new StatusEnum value
+			// Any status missing from _StatusKindTable throws, so every new StatusEnum value
 			// needs a row in that table.
 			throw new ArgumentOutOfRangeException("value");
 		}
@@ -1524,13 +1513,13 @@ namespace Jp.Zendebex.Client.Core.Transfer
 		{
 			var sb = new CommaStringBuilder();
 
-			foreach (var a in _StatusKindCacheTable)
+			foreach (var row in _StatusKindTable)
 			{
-				foreach (var b in kinds)
+				foreach (var kind in kinds)
 				{
-					if (a.TransferLogKind == b)
+					if (row.TransferLogKind == kind)
 					{
-						sb.Append((long)a.StatusEnum);
+						sb.Append((long)row.StatusEnum);
 					}
 				}
 			}
@@ -1566,9 +1555,7 @@ namespace Jp.Zendebex.Client.Core.Transfer
 				cmd.Parameters.Add(p3);
 				p3.Value = "CommitTask";
 
-				var lastid = (long)cmd.ExecuteScalar();
-
-				logid = lastid;
+				logid = (long)cmd.ExecuteScalar();
 			}
 
 
