@@ -27,10 +27,9 @@ namespace TClient.TServiceDB
             // steps outside 1 to 3 are passed over.
             for (long i = schema; i < PrgSchema; i++)
             {
-                long ver = i;
-                if (1 <= ver && ver <= 3)
+                if (1 <= i && i <= 3)
                 {
-                    switch (ver - 1)
+                    switch (i - 1)
                     {
                         case 0: 
                             break;
@@ -60,10 +59,9 @@ namespace TClient.TServiceDB
         {
             for (long i = schema; i < PrgSchema; i++)
             {
-                long ver = i;
-                if (1 <= ver && ver <= 3)
+                if (1 <= i && i <= 3)
                 {
-                    switch (ver - 1)
+                    switch (i - 1)
                     {
                         case 0:
                             break;
