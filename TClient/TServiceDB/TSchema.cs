@@ -45,7 +45,7 @@ namespace TClient.TServiceDB
         /// <summary>
         ///  remotingから呼び出される Recordへのアップデートを行います 
         /// </summary>
-        public static void ShcemaRecordUpdate(long PrgSchema)
+        public static void SchemaRecordUpdate(long PrgSchema)
         {
             // Reads the Record database's schema number and runs the Record step routine.
             long schema = RecordDbKeyValueStore.GetValueLong(RecordDbKeyValueStore.KeyNameEnum.Schema);
