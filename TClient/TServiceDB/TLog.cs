@@ -79,8 +79,7 @@ namespace TClient.TServiceDB
                         cmd.Parameters.Add(new SQLiteParameter("@taskid", DbType.Int64) { Value = (object)tlog.TaskID ?? DBNull.Value });
                         cmd.Parameters.Add(new SQLiteParameter("@startdate", DbType.DateTime) { Value = tlog.StartDate });
                         cmd.Parameters.Add(new SQLiteParameter("@processname", DbType.String) { Value = tlog.ProcessName });
-                        var id = (long)cmd.ExecuteScalar();
-                        tlog.ID = id;
+                        tlog.ID = (long)cmd.ExecuteScalar();
                     }
                 }
                 finally

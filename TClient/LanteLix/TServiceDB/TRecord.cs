@@ -578,8 +578,7 @@ namespace LanteLix.TServiceDB
 
                         // The batch ends with last_insert_rowid(), so the scalar result is the new
                         // row id, an Int64 in SQLite.
-                        var id = (long)cmd.ExecuteScalar();
-                        this.ID = id;
+                        this.ID = (long)cmd.ExecuteScalar();
                     }
                 }
                 finally
