@@ -18,7 +18,7 @@ namespace LanteLix.TServiceDB
         /// Lists rows still to be uploaded: flagged for processing, not deleted locally or on the
         /// server, with no task yet, oldest id first.
         /// </summary>
-        static public List<TRecord> GetUpload対象データ(ItemEnum root)
+        static public List<TRecord> GetUpload対象データ(ItemEnum status)
         {
             using (SQLiteConnection db = new SQLiteConnection(TServiceCommon.CoreProxyWrapper.ConStrRecord))
             {
@@ -33,11 +33,11 @@ namespace LanteLix.TServiceDB
                                             + " and taskid is null "
                                             + " order by id ";
 
-                        var parameterId = new SQLiteParameter("@status", DbType.Int64);
-                        cmd.Parameters.Add(parameterId);
+                        var parameterStatus = new SQLiteParameter("@status", DbType.Int64);
+                        cmd.Parameters.Add(parameterStatus);
                         // The enum is bound to an Int64 parameter, so rows match on its numeric
                         // value.
-                        parameterId.Value = root;
+                        parameterStatus.Value = status;
                         using (SQLiteDataReader reader = cmd.ExecuteReader())
                         {
                             List<TRecord> list = new List<TRecord>();
@@ -60,7 +60,7 @@ namespace LanteLix.TServiceDB
         /// Lists rows whose server copy is to be deleted: same filter as the upload query except
         /// serverdeleteflag=1.
         /// </summary>
-        static public List<TRecord> GetUpload削除対象データ(ItemEnum root)
+        static public List<TRecord> GetUpload削除対象データ(ItemEnum status)
         {
             using (SQLiteConnection db = new SQLiteConnection(TServiceCommon.CoreProxyWrapper.ConStrRecord))
             {
@@ -76,9 +76,9 @@ namespace LanteLix.TServiceDB
                                             + " status=@status "
                                             + " and taskid is null order by id ";
 
-                        var parameterId = new SQLiteParameter("@status", DbType.Int64);
-                        cmd.Parameters.Add(parameterId);
-                        parameterId.Value = root;
+                        var parameterStatus = new SQLiteParameter("@status", DbType.Int64);
+                        cmd.Parameters.Add(parameterStatus);
+                        parameterStatus.Value = status;
                         using (SQLiteDataReader reader = cmd.ExecuteReader())
                         {
                             List<TRecord> list = new List<TRecord>();
@@ -100,7 +100,7 @@ namespace LanteLix.TServiceDB
         /// <summary>
         /// Lists rows to download; these differ from uploads only in already carrying a task id.
         /// </summary>
-        static public List<TRecord> GetDownload対象データ(ItemEnum root)
+        static public List<TRecord> GetDownload対象データ(ItemEnum status)
         {
             using (SQLiteConnection db = new SQLiteConnection(TServiceCommon.CoreProxyWrapper.ConStrRecord))
             {
@@ -117,9 +117,9 @@ namespace LanteLix.TServiceDB
                                            + " and taskid is not  null "
                                            + " order by id ";
 
-                        var parameterId = new SQLiteParameter("@status", DbType.Int64);
-                        cmd.Parameters.Add(parameterId);
-                        parameterId.Value = root;
+                        var parameterStatus = new SQLiteParameter("@status", DbType.Int64);
+                        cmd.Parameters.Add(parameterStatus);
+                        parameterStatus.Value = status;
                         using (SQLiteDataReader reader = cmd.ExecuteReader())
                         {
                             List<TRecord> list = new List<TRecord>();
@@ -142,7 +142,7 @@ namespace LanteLix.TServiceDB
 		/// Returns the first live row for this task, server path and status, or null when none
 		/// match.
 		/// </summary>
-		static public TRecord Sync_GetOne_TaskSPath(long taskid, string ServerPath, ItemEnum ItemEnum)
+		static public TRecord Sync_GetOne_TaskSPath(long taskid, string ServerPath, ItemEnum status)
 		{
 			using (SQLiteConnection db = new SQLiteConnection(TServiceCommon.CoreProxyWrapper.ConStrRecord))
 			{
@@ -159,7 +159,7 @@ namespace LanteLix.TServiceDB
 
 						var parameterIdStatus = new SQLiteParameter("@status", DbType.Int64);
 						cmd.Parameters.Add(parameterIdStatus);
-						parameterIdStatus.Value = ItemEnum;
+						parameterIdStatus.Value = status;
 						var parameterIdTaskId = new SQLiteParameter("@id", DbType.Int64);
 						cmd.Parameters.Add(parameterIdTaskId);
 						parameterIdTaskId.Value = taskid;
