@@ -205,9 +205,9 @@ namespace LanteLix.TServiceDB
 													+ " where id = @id"
 													+ " and deleteflag=0";
 
-						var parameterIdTaskId = new SQLiteParameter("@id", DbType.Int64);
-						cmd.Parameters.Add(parameterIdTaskId);
-						parameterIdTaskId.Value = id;
+						var parameterId = new SQLiteParameter("@id", DbType.Int64);
+						cmd.Parameters.Add(parameterId);
+						parameterId.Value = id;
 
 						using (SQLiteDataReader reader = cmd.ExecuteReader())
 						{
@@ -248,9 +248,9 @@ namespace LanteLix.TServiceDB
 													+ " and name = @name"
 													+ " and deleteflag=0";
 
-						var parameterIdTaskId = new SQLiteParameter("@name", DbType.String);
-						cmd.Parameters.Add(parameterIdTaskId);
-						parameterIdTaskId.Value = RepositoryId;
+						var parameterName = new SQLiteParameter("@name", DbType.String);
+						cmd.Parameters.Add(parameterName);
+						parameterName.Value = RepositoryId;
 
 						using (SQLiteDataReader reader = cmd.ExecuteReader())
 						{
@@ -542,9 +542,9 @@ namespace LanteLix.TServiceDB
                         cmd.Parameters.Add(parameterParId);
                         parameterParId.Value = this.ペアレントID == null ? DBNull.Value : (object)this.ペアレントID;
 
-                        var parameterParSetting = new SQLiteParameter("@Computername", DbType.String);
-                        cmd.Parameters.Add(parameterParSetting);
-                        parameterParSetting.Value = this.コンピュータ名;
+                        var parameterComputerName = new SQLiteParameter("@Computername", DbType.String);
+                        cmd.Parameters.Add(parameterComputerName);
+                        parameterComputerName.Value = this.コンピュータ名;
 
                         var parameterRoot = new SQLiteParameter("@RootEnum", DbType.Int64);
                         cmd.Parameters.Add(parameterRoot);
@@ -720,13 +720,13 @@ namespace LanteLix.TServiceDB
                     {
                         cmd.CommandText = "update record set size=@size, updatedate=@updatedate where id = @id";
 
-                        var parameterSType = new SQLiteParameter("@size", DbType.Int64);
-                        cmd.Parameters.Add(parameterSType);
-                        parameterSType.Value = aサイズ;
+                        var parameterSize = new SQLiteParameter("@size", DbType.Int64);
+                        cmd.Parameters.Add(parameterSize);
+                        parameterSize.Value = aサイズ;
 
-                        var parameterUpType = new SQLiteParameter("@updatedate", DbType.DateTime);
-                        cmd.Parameters.Add(parameterUpType);
-                        parameterUpType.Value = a更新日時;
+                        var parameterUpdateDate = new SQLiteParameter("@updatedate", DbType.DateTime);
+                        cmd.Parameters.Add(parameterUpdateDate);
+                        parameterUpdateDate.Value = a更新日時;
 
                         var parameterId = new SQLiteParameter("@id", DbType.Int64);
                         cmd.Parameters.Add(parameterId);
