@@ -160,7 +160,7 @@ namespace LanteLix.TServiceDB
 
         }
 
-        private void 処理完了Internal(DateTime DateTime)
+        private void 処理完了Internal(DateTime previous)
         {
             using (var conn = new SQLiteConnection(CoreProxyWrapper.ConStrSetting))
             {
@@ -178,7 +178,7 @@ namespace LanteLix.TServiceDB
 
                             SQLiteParameter param = new SQLiteParameter("@previous", System.Data.DbType.DateTime);
                             cmd.Parameters.Add(param);
-                            param.Value = DateTime;
+                            param.Value = previous;
 
                             SQLiteParameter param2 = new SQLiteParameter("@id", System.Data.DbType.Int64);
                             cmd.Parameters.Add(param2);
@@ -194,7 +194,7 @@ namespace LanteLix.TServiceDB
 
                             SQLiteParameter param = new SQLiteParameter("@previous", System.Data.DbType.DateTime);
                             cmd.Parameters.Add(param);
-                            param.Value = DateTime;
+                            param.Value = previous;
 
                             SQLiteParameter param2 = new SQLiteParameter("@id", System.Data.DbType.Int64);
                             cmd.Parameters.Add(param2);
