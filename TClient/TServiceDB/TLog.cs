@@ -127,7 +127,7 @@ namespace TClient.TServiceDB
         /// Returns the highest LogDetail id with status 設定を更新 (10) across all logs of the given
         /// task, or null when there is none.
         /// </summary>
-        public static long? MaxLog(long id)
+        public static long? MaxLog(long taskid)
         {
             const string Sql = "select max(logdetail.id) from log inner join logDetail on logdetail.logid = log.id where logdetail.status=@Status and log.taskid=@taskid";
 
@@ -142,7 +142,7 @@ namespace TClient.TServiceDB
                         cmd.CommandText = Sql;
 
                         cmd.Parameters.Add(new SQLiteParameter("@Status", DbType.Int64) { Value = (long)StatusEnum.設定を更新 });
-                        cmd.Parameters.Add(new SQLiteParameter("@taskid", DbType.Int64) { Value = id });
+                        cmd.Parameters.Add(new SQLiteParameter("@taskid", DbType.Int64) { Value = taskid });
                         var v = cmd.ExecuteScalar();
 
                         // max() over no rows gives one NULL row, which the provider returns as
