@@ -8,7 +8,7 @@ namespace TClient.TServiceDB
         public static bool IsBreak()
         {
             // Delegates to the Break key, which counts as set only when it holds exactly 1.
-            return TClient.TServiceDB.TKeyValueStore.IsBreak();
+            return TKeyValueStore.IsBreak();
         }
     }
 }

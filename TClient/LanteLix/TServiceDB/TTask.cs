@@ -253,7 +253,7 @@ namespace LanteLix.TServiceDB
         /// Reads the folder rows of one kind for a task. Status goes in as its int value from
         /// StatusEnum, 1 to 3.
         /// </summary>
-        static private TTask.TTaskChild[] Get対象ディレクトリInternal(long taskid, StatusEnum Status)
+        static private TTaskChild[] Get対象ディレクトリInternal(long taskid, StatusEnum Status)
         {
             using (var conn = new SQLiteConnection(CoreProxyWrapper.ConStrSetting))
             {
