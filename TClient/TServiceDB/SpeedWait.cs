@@ -6,10 +6,10 @@ namespace TClient.TServiceDB
     public class SpeedWait
     {
         private static bool WaitGetFlag;
-        private static long Wait1;
-        private static long Wait2;
-        private static long Wait3;
-        private static long Wait4;
+        private static long WaitFast;
+        private static long WaitMiddle;
+        private static long WaitSlow;
+        private static long WaitVerySlow;
 
         /// <summary>
         /// The four wait values are read from the settings store once per process and then cached,
@@ -19,23 +19,23 @@ namespace TClient.TServiceDB
         {
             if (!WaitGetFlag)
             {
-                Wait1 = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.SpeedFast);
-                Wait2 = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.SpeedMiddle);
-                Wait3 = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.SpeedSlow);
-                Wait4 = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.SpeedVerySlow);
+                WaitFast = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.SpeedFast);
+                WaitMiddle = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.SpeedMiddle);
+                WaitSlow = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.SpeedSlow);
+                WaitVerySlow = TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.SpeedVerySlow);
                 WaitGetFlag = true;
             }
 
             switch (speed)
             {
                 case TTask.SpeedEnum.Fast:
-                    return Wait1;
+                    return WaitFast;
                 case TTask.SpeedEnum.Middle:
-                    return Wait2;
+                    return WaitMiddle;
                 case TTask.SpeedEnum.Slow:
-                    return Wait3;
+                    return WaitSlow;
                 case TTask.SpeedEnum.VerySlow:
-                    return Wait4;
+                    return WaitVerySlow;
                 default:
                     // Any value outside the four defined speeds, including one read from the store
                     // and cast, throws here instead of sleeping.
