@@ -354,9 +354,9 @@ namespace LanteLix.TServiceDB
 						cmd.CommandText = "select * from  Record "
 											+ " where serverpath = @serverpath"
 											+ " and deleteflag=0";
-						var parameterId = new SQLiteParameter("@serverpath", DbType.String);
-						cmd.Parameters.Add(parameterId);
-						parameterId.Value = parent.サーバパス;
+						var parameterServerPath = new SQLiteParameter("@serverpath", DbType.String);
+						cmd.Parameters.Add(parameterServerPath);
+						parameterServerPath.Value = parent.サーバパス;
 						using (SQLiteDataReader reader = cmd.ExecuteReader())
 						{
 							List<TRecord> list = new List<TRecord>();
@@ -526,17 +526,17 @@ namespace LanteLix.TServiceDB
                                                     + "@size, @updatedate, @procflag, @deleteflag"
                                                     + ") ; select last_insert_rowid()";
 
-                        var parameterId = new SQLiteParameter("@TaskId", DbType.Int64);
-                        cmd.Parameters.Add(parameterId);
-                        parameterId.Value = this.TaskID == null ? DBNull.Value : (object)this.TaskID;
+                        var parameterTaskId = new SQLiteParameter("@TaskId", DbType.Int64);
+                        cmd.Parameters.Add(parameterTaskId);
+                        parameterTaskId.Value = this.TaskID == null ? DBNull.Value : (object)this.TaskID;
 
                         var parameterSerPath = new SQLiteParameter("@serverpath", DbType.String);
                         cmd.Parameters.Add(parameterSerPath);
                         parameterSerPath.Value = this.サーバパス;
 
-                        var parameterCloPath = new SQLiteParameter("@localpath", DbType.String);
-                        cmd.Parameters.Add(parameterCloPath);
-                        parameterCloPath.Value = this.ローカル絶対パス;
+                        var parameterLocalPath = new SQLiteParameter("@localpath", DbType.String);
+                        cmd.Parameters.Add(parameterLocalPath);
+                        parameterLocalPath.Value = this.ローカル絶対パス;
 
                         var parameterParId = new SQLiteParameter("@parentid", DbType.Int64);
                         cmd.Parameters.Add(parameterParId);
