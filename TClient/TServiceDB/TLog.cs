@@ -79,8 +79,7 @@ namespace TClient.TServiceDB
                         cmd.Parameters.Add(new SQLiteParameter("@taskid", DbType.Int64) { Value = (object)tlog.TaskID ?? DBNull.Value });
                         cmd.Parameters.Add(new SQLiteParameter("@startdate", DbType.DateTime) { Value = tlog.StartDate });
                         cmd.Parameters.Add(new SQLiteParameter("@processname", DbType.String) { Value = tlog.ProcessName });
-                        var id = (long)cmd.ExecuteScalar();
-                        tlog.ID = id;
+                        tlog.ID = (long)cmd.ExecuteScalar();
                     }
                 }
                 finally
@@ -128,7 +127,7 @@ namespace TClient.TServiceDB
         /// Returns the highest LogDetail id with status 設定を更新 (10) across all logs of the given
         /// task, or null when there is none.
         /// </summary>
-        public static long? MaxLog(long id)
+        public static long? MaxLog(long taskid)
         {
             const string Sql = "select max(logdetail.id) from log inner join logDetail on logdetail.logid = log.id where logdetail.status=@Status and log.taskid=@taskid";
 
@@ -143,7 +142,7 @@ namespace TClient.TServiceDB
                         cmd.CommandText = Sql;
 
                         cmd.Parameters.Add(new SQLiteParameter("@Status", DbType.Int64) { Value = (long)StatusEnum.設定を更新 });
-                        cmd.Parameters.Add(new SQLiteParameter("@taskid", DbType.Int64) { Value = id });
+                        cmd.Parameters.Add(new SQLiteParameter("@taskid", DbType.Int64) { Value = taskid });
                         var v = cmd.ExecuteScalar();
 
                         // max() over no rows gives one NULL row, which the provider returns as

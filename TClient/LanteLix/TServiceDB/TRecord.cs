@@ -18,7 +18,7 @@ namespace LanteLix.TServiceDB
         /// Lists rows still to be uploaded: flagged for processing, not deleted locally or on the
         /// server, with no task yet, oldest id first.
         /// </summary>
-        static public List<TRecord> GetUpload対象データ(ItemEnum root)
+        static public List<TRecord> GetUpload対象データ(ItemEnum status)
         {
             using (SQLiteConnection db = new SQLiteConnection(TServiceCommon.CoreProxyWrapper.ConStrRecord))
             {
@@ -33,11 +33,11 @@ namespace LanteLix.TServiceDB
                                             + " and taskid is null "
                                             + " order by id ";
 
-                        var parameterId = new SQLiteParameter("@status", DbType.Int64);
-                        cmd.Parameters.Add(parameterId);
+                        var parameterStatus = new SQLiteParameter("@status", DbType.Int64);
+                        cmd.Parameters.Add(parameterStatus);
                         // The enum is bound to an Int64 parameter, so rows match on its numeric
                         // value.
-                        parameterId.Value = root;
+                        parameterStatus.Value = status;
                         using (SQLiteDataReader reader = cmd.ExecuteReader())
                         {
                             List<TRecord> list = new List<TRecord>();
@@ -60,7 +60,7 @@ namespace LanteLix.TServiceDB
         /// Lists rows whose server copy is to be deleted: same filter as the upload query except
         /// serverdeleteflag=1.
         /// </summary>
-        static public List<TRecord> GetUpload削除対象データ(ItemEnum root)
+        static public List<TRecord> GetUpload削除対象データ(ItemEnum status)
         {
             using (SQLiteConnection db = new SQLiteConnection(TServiceCommon.CoreProxyWrapper.ConStrRecord))
             {
@@ -76,9 +76,9 @@ namespace LanteLix.TServiceDB
                                             + " status=@status "
                                             + " and taskid is null order by id ";
 
-                        var parameterId = new SQLiteParameter("@status", DbType.Int64);
-                        cmd.Parameters.Add(parameterId);
-                        parameterId.Value = root;
+                        var parameterStatus = new SQLiteParameter("@status", DbType.Int64);
+                        cmd.Parameters.Add(parameterStatus);
+                        parameterStatus.Value = status;
                         using (SQLiteDataReader reader = cmd.ExecuteReader())
                         {
                             List<TRecord> list = new List<TRecord>();
@@ -100,7 +100,7 @@ namespace LanteLix.TServiceDB
         /// <summary>
         /// Lists rows to download; these differ from uploads only in already carrying a task id.
         /// </summary>
-        static public List<TRecord> GetDownload対象データ(ItemEnum root)
+        static public List<TRecord> GetDownload対象データ(ItemEnum status)
         {
             using (SQLiteConnection db = new SQLiteConnection(TServiceCommon.CoreProxyWrapper.ConStrRecord))
             {
@@ -117,9 +117,9 @@ namespace LanteLix.TServiceDB
                                            + " and taskid is not  null "
                                            + " order by id ";
 
-                        var parameterId = new SQLiteParameter("@status", DbType.Int64);
-                        cmd.Parameters.Add(parameterId);
-                        parameterId.Value = root;
+                        var parameterStatus = new SQLiteParameter("@status", DbType.Int64);
+                        cmd.Parameters.Add(parameterStatus);
+                        parameterStatus.Value = status;
                         using (SQLiteDataReader reader = cmd.ExecuteReader())
                         {
                             List<TRecord> list = new List<TRecord>();
@@ -142,7 +142,7 @@ namespace LanteLix.TServiceDB
 		/// Returns the first live row for this task, server path and status, or null when none
 		/// match.
 		/// </summary>
-		static public TRecord Sync_GetOne_TaskSPath(long taskid, string ServerPath, ItemEnum ItemEnum)
+		static public TRecord Sync_GetOne_TaskSPath(long taskid, string ServerPath, ItemEnum status)
 		{
 			using (SQLiteConnection db = new SQLiteConnection(TServiceCommon.CoreProxyWrapper.ConStrRecord))
 			{
@@ -159,7 +159,7 @@ namespace LanteLix.TServiceDB
 
 						var parameterIdStatus = new SQLiteParameter("@status", DbType.Int64);
 						cmd.Parameters.Add(parameterIdStatus);
-						parameterIdStatus.Value = ItemEnum;
+						parameterIdStatus.Value = status;
 						var parameterIdTaskId = new SQLiteParameter("@id", DbType.Int64);
 						cmd.Parameters.Add(parameterIdTaskId);
 						parameterIdTaskId.Value = taskid;
@@ -205,9 +205,9 @@ namespace LanteLix.TServiceDB
 													+ " where id = @id"
 													+ " and deleteflag=0";
 
-						var parameterIdTaskId = new SQLiteParameter("@id", DbType.Int64);
-						cmd.Parameters.Add(parameterIdTaskId);
-						parameterIdTaskId.Value = id;
+						var parameterId = new SQLiteParameter("@id", DbType.Int64);
+						cmd.Parameters.Add(parameterId);
+						parameterId.Value = id;
 
 						using (SQLiteDataReader reader = cmd.ExecuteReader())
 						{
@@ -248,9 +248,9 @@ namespace LanteLix.TServiceDB
 													+ " and name = @name"
 													+ " and deleteflag=0";
 
-						var parameterIdTaskId = new SQLiteParameter("@name", DbType.String);
-						cmd.Parameters.Add(parameterIdTaskId);
-						parameterIdTaskId.Value = RepositoryId;
+						var parameterName = new SQLiteParameter("@name", DbType.String);
+						cmd.Parameters.Add(parameterName);
+						parameterName.Value = RepositoryId;
 
 						using (SQLiteDataReader reader = cmd.ExecuteReader())
 						{
@@ -354,9 +354,9 @@ namespace LanteLix.TServiceDB
 						cmd.CommandText = "select * from  Record "
 											+ " where serverpath = @serverpath"
 											+ " and deleteflag=0";
-						var parameterId = new SQLiteParameter("@serverpath", DbType.String);
-						cmd.Parameters.Add(parameterId);
-						parameterId.Value = parent.サーバパス;
+						var parameterServerPath = new SQLiteParameter("@serverpath", DbType.String);
+						cmd.Parameters.Add(parameterServerPath);
+						parameterServerPath.Value = parent.サーバパス;
 						using (SQLiteDataReader reader = cmd.ExecuteReader())
 						{
 							List<TRecord> list = new List<TRecord>();
@@ -526,25 +526,25 @@ namespace LanteLix.TServiceDB
                                                     + "@size, @updatedate, @procflag, @deleteflag"
                                                     + ") ; select last_insert_rowid()";
 
-                        var parameterId = new SQLiteParameter("@TaskId", DbType.Int64);
-                        cmd.Parameters.Add(parameterId);
-                        parameterId.Value = this.TaskID == null ? DBNull.Value : (object)this.TaskID;
+                        var parameterTaskId = new SQLiteParameter("@TaskId", DbType.Int64);
+                        cmd.Parameters.Add(parameterTaskId);
+                        parameterTaskId.Value = this.TaskID == null ? DBNull.Value : (object)this.TaskID;
 
                         var parameterSerPath = new SQLiteParameter("@serverpath", DbType.String);
                         cmd.Parameters.Add(parameterSerPath);
                         parameterSerPath.Value = this.サーバパス;
 
-                        var parameterCloPath = new SQLiteParameter("@localpath", DbType.String);
-                        cmd.Parameters.Add(parameterCloPath);
-                        parameterCloPath.Value = this.ローカル絶対パス;
+                        var parameterLocalPath = new SQLiteParameter("@localpath", DbType.String);
+                        cmd.Parameters.Add(parameterLocalPath);
+                        parameterLocalPath.Value = this.ローカル絶対パス;
 
                         var parameterParId = new SQLiteParameter("@parentid", DbType.Int64);
                         cmd.Parameters.Add(parameterParId);
                         parameterParId.Value = this.ペアレントID == null ? DBNull.Value : (object)this.ペアレントID;
 
-                        var parameterParSetting = new SQLiteParameter("@Computername", DbType.String);
-                        cmd.Parameters.Add(parameterParSetting);
-                        parameterParSetting.Value = this.コンピュータ名;
+                        var parameterComputerName = new SQLiteParameter("@Computername", DbType.String);
+                        cmd.Parameters.Add(parameterComputerName);
+                        parameterComputerName.Value = this.コンピュータ名;
 
                         var parameterRoot = new SQLiteParameter("@RootEnum", DbType.Int64);
                         cmd.Parameters.Add(parameterRoot);
@@ -578,8 +578,7 @@ namespace LanteLix.TServiceDB
 
                         // The batch ends with last_insert_rowid(), so the scalar result is the new
                         // row id, an Int64 in SQLite.
-                        var id = (long)cmd.ExecuteScalar();
-                        this.ID = id;
+                        this.ID = (long)cmd.ExecuteScalar();
                     }
                 }
                 finally
@@ -721,13 +720,13 @@ namespace LanteLix.TServiceDB
                     {
                         cmd.CommandText = "update record set size=@size, updatedate=@updatedate where id = @id";
 
-                        var parameterSType = new SQLiteParameter("@size", DbType.Int64);
-                        cmd.Parameters.Add(parameterSType);
-                        parameterSType.Value = aサイズ;
+                        var parameterSize = new SQLiteParameter("@size", DbType.Int64);
+                        cmd.Parameters.Add(parameterSize);
+                        parameterSize.Value = aサイズ;
 
-                        var parameterUpType = new SQLiteParameter("@updatedate", DbType.DateTime);
-                        cmd.Parameters.Add(parameterUpType);
-                        parameterUpType.Value = a更新日時;
+                        var parameterUpdateDate = new SQLiteParameter("@updatedate", DbType.DateTime);
+                        cmd.Parameters.Add(parameterUpdateDate);
+                        parameterUpdateDate.Value = a更新日時;
 
                         var parameterId = new SQLiteParameter("@id", DbType.Int64);
                         cmd.Parameters.Add(parameterId);
