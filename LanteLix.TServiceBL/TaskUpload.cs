@@ -267,8 +267,7 @@ namespace LanteLix.TServiceBL
 			{
 				if (data.アイテムステータス == status)
 				{
-					// Despite its name, this flag is true when no matching path exists on disk.
-					bool isExsist = true;
+					bool isMissing = true;
 					foreach (string path in paths)
 					{
 						// This match is case-sensitive and exact, unlike the OrdinalIgnoreCase
@@ -277,11 +276,11 @@ namespace LanteLix.TServiceBL
 						// deletion.
 						if (data.ローカル絶対パス.Equals(path))
 						{
-							isExsist = false;
+							isMissing = false;
 							break;
 						}
 					}
-					if (isExsist)
+					if (isMissing)
 					{
 						// 存在しない項目について
 						DBDelete(data);
