@@ -452,7 +452,6 @@ namespace LanteLix.TServiceBL
 
 		TRecord Get目的地(TRecord parent, string 目的地, string 処理中path, TClient.TServiceDB.TLog log)
 		{
-			var cp = parent;
 			// The target must begin with the path already processed. The remainder is split on
 			// directory separators, and a leading empty segment from the separator is skipped, so
 			// each call goes down exactly one level.
@@ -481,7 +480,6 @@ namespace LanteLix.TServiceBL
 				}
 
 				RootEnum csidl = parent.ルート種類;
-				var sp = parent.サーバパス;
 
 				// If an intermediate folder on the way to the target is an exception, null is
 				// returned and nothing below it is registered.
@@ -493,8 +491,6 @@ namespace LanteLix.TServiceBL
 						return null;
 					}
 				}
-
-				ItemEnum item = ItemEnum.Dir;
 
 				var find = new TRecord();
 				find.ペアレントID = parent.ID;
@@ -509,28 +505,24 @@ namespace LanteLix.TServiceBL
 					}
 				}
 
-				parent.サーバパス = sp;
-
-					var x2d = RecordRegistration(parent, csidl, childDisp, item, nextpath, null, null, log);
-					cp = x2d;
+					var child = RecordRegistration(parent, csidl, childDisp, ItemEnum.Dir, nextpath, null, null, log);
 
 				// Recursion ends once the built path equals the target exactly, as an ordinal
 				// comparison. This relies on the target being lowercased to match the path built
 				// from the lowercased input.
 				if (nextpath == 目的地)
 				{
-					return x2d;
+					return child;
 				}
 				else
 				{
 					try
 					{
-						var nr = Get目的地(x2d, 目的地, nextpath, log);
-						return nr;
+						return Get目的地(child, 目的地, nextpath, log);
 					}
 					catch (UnauthorizedAccessException error)
 					{
-						log.WriteLog(cp.ID, TClient.TServiceDB.TLog.StatusEnum.エラー発生, error.Message);
+						log.WriteLog(child.ID, TClient.TServiceDB.TLog.StatusEnum.エラー発生, error.Message);
 					}
 					return null;
 				}
