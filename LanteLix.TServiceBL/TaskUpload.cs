@@ -41,7 +41,7 @@ namespace LanteLix.TServiceBL
 				ExceptionFolders.Add(new KeyValuePair<int,string>(9999, exc.path));
 			}
 
-			string[] x = new string[2];
+			string[] folderPaths = new string[2];
 			List<string> targets = new List<string>();
 			foreach (TTask.TTaskChild child in task.処理対象ディレクトリ)
 			{
@@ -56,7 +56,7 @@ namespace LanteLix.TServiceBL
 				TClient.TServiceDB.SpeedWait.Wait処理();
 				if (中断確認()) return;
 				
-				StatusToFolderPaths(child.path, KnownFolders, ref x);
+				StatusToFolderPaths(child.path, KnownFolders, ref folderPaths);
 
 				// Only the values 0 to 5 mark a special folder, matching the six slots filled in
 				// the constructor. Other strings are ignored.
@@ -88,13 +88,13 @@ namespace LanteLix.TServiceBL
 				if (special.Key)
 				{
 					int st = (int)special.Value;
-					// Fills x with every known-folder path stored under this special folder's
-					// name. When the name has no entry, x is an empty array and nothing is
+					// Fills folderPaths with every known-folder path stored under this special folder's
+					// name. When the name has no entry, folderPaths is an empty array and nothing is
 					// scanned.
-					StatusToFolderPaths(st.ToString(), KnownFolders, ref x);
+					StatusToFolderPaths(st.ToString(), KnownFolders, ref folderPaths);
 
 					TRecord top = TRecord.GetTop(task.RepositoryId, log);
-					foreach (string s in x)
+					foreach (string s in folderPaths)
 					{
 						var value = new KeyValuePair<string,string>(SpecialTypeToName((int)special.Value), s);
 						TRecord home = GetHome(top, value, log);
@@ -297,9 +297,9 @@ namespace LanteLix.TServiceBL
 		{
 			parent.サーバ削除();
 			TCurrentStatus.FileScanCount();
-			var x = new TRecord();
-			x.ペアレントID = parent.ID;
-			var datas = TRecord.GetChildren(x);
+			var find = new TRecord();
+			find.ペアレントID = parent.ID;
+			var datas = TRecord.GetChildren(find);
 			foreach (TRecord data in datas)
 			{
 				DBDelete(data);
@@ -316,14 +316,13 @@ namespace LanteLix.TServiceBL
 		{
 			var record = new TRecord();
 			record.ペアレントID = parent.ID;
-			List<TRecord> top = TRecord.GetChildren(record);
+			List<TRecord> children = TRecord.GetChildren(record);
 			// Children are matched by item name ignoring case. When several match, the first one
 			// is returned.
-			TRecord find = top.Find(rec => rec.アイテム名.Equals(name, StringComparison.OrdinalIgnoreCase));
-			return find;
+			return children.Find(rec => rec.アイテム名.Equals(name, StringComparison.OrdinalIgnoreCase));
 		}
 
-		TRecord GetRoot(TRecord top, string x, TClient.TServiceDB.TLog log)
+		TRecord GetRoot(TRecord top, string target, TClient.TServiceDB.TLog log)
 		{
 			var h = "root";
 			
@@ -334,7 +333,7 @@ namespace LanteLix.TServiceBL
 				find = RecordRegistration(top, RootEnum.NONE, h, ItemEnum.Root, null, null, null, log);
 			}
 
-			var root = Path.GetPathRoot(x).ToUpper();
+			var root = Path.GetPathRoot(target).ToUpper();
 			RootEnum csidl = CSIDLfromDriveLetter(root);
 
 			TRecord rec = new TRecord();
@@ -354,7 +353,7 @@ namespace LanteLix.TServiceBL
 			}
 		}
 
-		TRecord GetHome(TRecord top, KeyValuePair<string, string> x, TClient.TServiceDB.TLog log)
+		TRecord GetHome(TRecord top, KeyValuePair<string, string> folder, TClient.TServiceDB.TLog log)
 		{
 			var h = "home";
 
@@ -368,15 +367,15 @@ namespace LanteLix.TServiceBL
 			TRecord rec = new TRecord();
 			rec.ペアレントID = find.ID;
 			List<TRecord> datas = TRecord.GetChildren(rec);
-			TRecord find2 = datas.Find(d => x.Key.Equals(d.アイテム名, StringComparison.OrdinalIgnoreCase));
+			TRecord find2 = datas.Find(d => folder.Key.Equals(d.アイテム名, StringComparison.OrdinalIgnoreCase));
 			if (find2 != null)
 			{
 				return find2;
 			}
 			else
 			{
-				RootEnum csidl = SpecialTypeToRootEnum(StringToSpecialType(x.Key));
-				return RecordRegistration(find, csidl, x.Key, ItemEnum.Dir, x.Value, null, null, log);
+				RootEnum csidl = SpecialTypeToRootEnum(StringToSpecialType(folder.Key));
+				return RecordRegistration(find, csidl, folder.Key, ItemEnum.Dir, folder.Value, null, null, log);
 			}
 		}
 
@@ -445,9 +444,9 @@ namespace LanteLix.TServiceBL
 			return csidl;
 		}
 
-		TRecord Get目的地(TRecord root, string x, TClient.TServiceDB.TLog log)
+		TRecord Get目的地(TRecord root, string 目的地, TClient.TServiceDB.TLog log)
 		{
-			return Get目的地(root, x, root.ローカル絶対パス, log);
+			return Get目的地(root, 目的地, root.ローカル絶対パス, log);
 		}
 
 		TRecord Get目的地(TRecord parent, string 目的地, string 処理中path, TClient.TServiceDB.TLog log)
@@ -582,12 +581,12 @@ namespace LanteLix.TServiceBL
 
 				// Known folders are matched by exact key, so the names in the switch above must
 				// match the keys TKnownFolders returns.
-				List<KeyValuePair<string, string>> x1 = KnownFolders.FindAll(x => x.Key == special);
-				foreach (KeyValuePair<string, string> x0 in x1)
+				List<KeyValuePair<string, string>> matches = KnownFolders.FindAll(x => x.Key == special);
+				foreach (KeyValuePair<string, string> match in matches)
 				{
-					if (x0.Value != null)
+					if (match.Value != null)
 					{
-						paths1.Add(x0.Value);
+						paths1.Add(match.Value);
 					}
 				}
 				paths = paths1.ToArray();
