@@ -13,7 +13,7 @@ namespace LanteLix.TServiceBL
 {
 	public class TaskUpload
 	{
-		KeyValuePair<bool, TClient.TServiceDB.SpecialType>[] SpecialTypes;
+		KeyValuePair<bool, SpecialType>[] SpecialTypes;
 		List<KeyValuePair<int, string>> ExceptionFolders { get; set; }
 		List<KeyValuePair<string, string>> KnownFolders { get; set; }
 
@@ -23,10 +23,10 @@ namespace LanteLix.TServiceBL
 			KnownFolders = new List<KeyValuePair<string, string>>();
 			// One slot for each SpecialType value 0 to 5, all disabled until Scanning turns them
 			// on.
-			SpecialTypes = new KeyValuePair<bool, TClient.TServiceDB.SpecialType>[6];
+			SpecialTypes = new KeyValuePair<bool, SpecialType>[6];
 			for (int i = 0; i < SpecialTypes.Length; i++)
 			{
-				SpecialTypes[i] = new KeyValuePair<bool, TClient.TServiceDB.SpecialType>(false, (TClient.TServiceDB.SpecialType)i);
+				SpecialTypes[i] = new KeyValuePair<bool, SpecialType>(false, (SpecialType)i);
 			}
 		}
 
@@ -62,7 +62,7 @@ namespace LanteLix.TServiceBL
 				// the constructor. Other strings are ignored.
 				if (Int32.TryParse(child.path, out intspecial) && intspecial >= 0 && intspecial <= 5)
 				{
-					SpecialTypes[intspecial] = new KeyValuePair<bool, TClient.TServiceDB.SpecialType>(true, (TClient.TServiceDB.SpecialType)intspecial);
+					SpecialTypes[intspecial] = new KeyValuePair<bool, SpecialType>(true, (SpecialType)intspecial);
 				}
 			}
 
@@ -70,7 +70,7 @@ namespace LanteLix.TServiceBL
 			{
 				TClient.TServiceDB.SpeedWait.Wait処理();
 				if (中断確認()) return;
-				if (System.IO.Directory.Exists(target))
+				if (Directory.Exists(target))
 				{
 					TRecord top = TRecord.GetTop(task.RepositoryId, log);
 					TRecord root = GetRoot(top, target, log);
@@ -170,7 +170,7 @@ namespace LanteLix.TServiceBL
 						}
 						else
 						{
-							string name = System.IO.Path.GetFileName(path);
+							string name = Path.GetFileName(path);
 							var f = RecordRegistration(parent, name, ItemEnum.Dir, path, null, null, log);
 							cp = f;
 							DBUpdateDirs(f, log);
@@ -189,14 +189,14 @@ namespace LanteLix.TServiceBL
 
 		static string[] GetDirectories(string ローカル絶対パス)
 		{
-			var all = System.IO.Directory.GetDirectories(ローカル絶対パス);
+			var all = Directory.GetDirectories(ローカル絶対パス);
 			var paths = new List<string>();
 			foreach (var path in all) 
 			{
 				// Reparse points such as junctions and symbolic links are skipped, so the
 				// recursive scan cannot loop back into a folder or leave the chosen tree.
-				var attr = System.IO.File.GetAttributes(path);
-				if ((attr & System.IO.FileAttributes.ReparsePoint) == 0)
+				var attr = File.GetAttributes(path);
+				if ((attr & FileAttributes.ReparsePoint) == 0)
 				{
 					paths.Add(path);
 				}
@@ -205,8 +205,7 @@ namespace LanteLix.TServiceBL
 		}
 		static string[] GetFiles(string ローカル絶対パス)
 		{
-			string[] paths = System.IO.Directory.GetFiles(ローカル絶対パス);
-			return paths;
+			return Directory.GetFiles(ローカル絶対パス);
 		}
 
 		void DBUpdateFiles(TRecord parent, TClient.TServiceDB.TLog log)
@@ -225,7 +224,7 @@ namespace LanteLix.TServiceBL
 				{
 					TClient.TServiceDB.SpeedWait.Wait処理();
 					if (中断確認()) return;
-					System.IO.FileInfo fi = new System.IO.FileInfo(file);
+					FileInfo fi = new FileInfo(file);
 					find = datas.Find(data => file.Equals(data.ローカル絶対パス, StringComparison.OrdinalIgnoreCase));
 					if (find != null)
 					{
@@ -235,7 +234,7 @@ namespace LanteLix.TServiceBL
 						if (find.サイズ != fi.Length || find.更新日時 == null || find.更新日時 != fi.LastWriteTime)
 						{
 							find.アップロード対象();
-							TClient.TServiceDB.TCurrentStatus.FileScanCount();
+							TCurrentStatus.FileScanCount();
 						}
 					}
 					if (find == null)
