@@ -38,7 +38,7 @@ namespace LanteLix.TServiceBL
 			// instance scans more than once.
 			foreach (TTask.TTaskChild exc in  task.対象外ディレクトリ)
 			{
-				ExceptionFolders.Add(new KeyValuePair<int,string>(9999, exc.path));
+				ExceptionFolders.Add(new KeyValuePair<int,string>((int)ExceptionFolderEnum.OTHER, exc.path));
 			}
 
 			string[] folderPaths = new string[2];
@@ -435,7 +435,7 @@ namespace LanteLix.TServiceBL
 		{
 			var strs = root[0].ToString().ToUpper().ToCharArray();
 			var c = strs[0];
-			int i = (int)c;
+			int i = c;
 			// Maps the drive letter of a path root to a RootEnum value counting from 1, e.g. "C:\"
 			// gives 'C' (67) - 65 + 1 = 3. Only the first character is read, so the root must
 			// start with a letter.
