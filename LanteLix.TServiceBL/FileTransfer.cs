@@ -261,7 +261,7 @@ namespace LanteLix.TServiceBL {
                         if (ret == DavfsWrapper.ResultEnum.Success) {
                             int bufsize = (int)TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.UpDownUnitSize);
                             byte[] buf = new byte[bufsize];
-                            int cnt = 0, n;
+                            int n;
                             while (true) {
                                 SpeedWait.Wait処理();
                                 // A stop in mid-file leaves the local file partly written, and the
@@ -270,11 +270,9 @@ namespace LanteLix.TServiceBL {
                                 n = stream.Read(buf, 0, buf.Length);
                                 if (n == 0) break;
                                 fs.Write(buf, 0, n);
-                                cnt += n;
                             }
                             fs.SetLength(fs.Position);
-                            var retclose = DavfsWrapper.CloseStream(stream);
-                            return retclose;
+                            return DavfsWrapper.CloseStream(stream);
                         }
                         else {
                             return ret;
@@ -331,7 +329,6 @@ namespace LanteLix.TServiceBL {
                         if (ret == DavfsWrapper.ResultEnum.Success) {
                             int bufsize = (int)TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.UpDownUnitSize);
                             byte[] buf = new byte[bufsize];
-                            int cnt = 0;
                             while (true) {
                                 SpeedWait.Wait処理();
                                 // A stop in mid-upload leaves the server stream to the close below.
@@ -339,10 +336,8 @@ namespace LanteLix.TServiceBL {
                                 int n = fs.Read(buf, 0, buf.Length);
                                 if (n == 0) break;
                                 stream.Write(buf, 0, n);
-                                cnt += n;
                             }
-                            var retclose = DavfsWrapper.CloseStream(stream);
-                            return retclose;
+                            return DavfsWrapper.CloseStream(stream);
                         }
                         else {
                             return ret;
