@@ -30,7 +30,7 @@ namespace LanteLix.TServiceBL
         /// </summary>
         public static void Execute()
         {
-            DateTime? currentテスト = null; //新しくしている場合は値が入っている
+            DateTime? lastPassStart = null; //新しくしている場合は値が入っている
 
             TCurrentStatus.SetStatus(CurrentStatusEnum.Wait);
             while (true)
@@ -76,21 +76,21 @@ namespace LanteLix.TServiceBL
                 // seconds after the previous one started. For example, if the last start was at
                 // 12:00:00 and it is now 12:00:04, the loop sleeps 6 seconds. If it is already
                 // 12:00:15, it does not sleep.
-                if (currentテスト == null)
+                if (lastPassStart == null)
                 {
-                    currentテスト = DateTime.Now;
+                    lastPassStart = DateTime.Now;
                 }
                 else
                 {
-                    var currentテスト2 = DateTime.Now;
-                    var tmp = currentテスト.Value.AddSeconds(10);
-                    if (tmp > currentテスト2)
+                    var now = DateTime.Now;
+                    var nextStart = lastPassStart.Value.AddSeconds(10);
+                    if (nextStart > now)
                     {
-                        Thread.Sleep(tmp - currentテスト2);
+                        Thread.Sleep(nextStart - now);
                     }
                     // The timestamp is taken after the sleep, so the interval is measured from
                     // start to start, not from the end of the last transfer.
-                    currentテスト = DateTime.Now;
+                    lastPassStart = DateTime.Now;
                 }
 
                 //ここからやっと処理できる
@@ -98,7 +98,7 @@ namespace LanteLix.TServiceBL
 
                 FileScan(setting);
                 // An exit request made during a long scan skips the transfer and leaves the status
-                // at StandBy.
+                // at Wait.
                 if (is終了フラグ())
                 {
                     TCurrentStatus.SetStatus(CurrentStatusEnum.Wait);
