@@ -46,7 +46,7 @@ namespace LanteLix.TServiceBL
                 ScanMember.TaskID = task.ID;
                 ScanMember.ルート種類 = RootEnum.NONE;
                 ScanMember.コンピュータ名 = "";
-                ScanMember.アイテム名 = System.Uri.UnescapeDataString(resource.Name.Replace("+", "%20")); ;
+                ScanMember.アイテム名 = Uri.UnescapeDataString(resource.Name.Replace("+", "%20"));
 
                 if (TopFlag)
                 {
@@ -122,7 +122,7 @@ namespace LanteLix.TServiceBL
                 ScanMember.ルート種類 = RootEnum.NONE;
                 ScanMember.コンピュータ名 = "";
                 
-                ScanMember.アイテム名 = System.Uri.UnescapeDataString(resource.Name.Replace("+", "%20")); ;
+                ScanMember.アイテム名 = Uri.UnescapeDataString(resource.Name.Replace("+", "%20"));
                 ScanMember.アイテムステータス = ItemEnum.File;
                 ScanMember.ペアレントID = Parent.ID;
   

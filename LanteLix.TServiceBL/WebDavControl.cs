@@ -32,7 +32,7 @@ public class WebDavControl
 		wdc._サーバID = サーバid;
 		wdc._サーバPASS = サーバpass;
 		
-		wdc.ConSetting = new Rei.Fs.Webdav.ConnectionSetting();
+		wdc.ConSetting = new ConnectionSetting();
 		Uri u = new Uri(wdc.サーバのURL);
 		wdc.ConSetting.TargetUri = u;
 		// The credentials must be on the setting before WebdavFs is built from it on the next
