@@ -40,9 +40,7 @@ namespace LanteLix.TServiceBL {
             result = null;
             for (int t = 0; t < RetryMax; t++) {
                 try {
-                    WebDavResource _result = null;
-                    _result = CreateAndGetDirectory2(Record, davfs, parentinfo, ParentUrl, name);
-                    result = _result;
+                    result = CreateAndGetDirectory2(Record, davfs, parentinfo, ParentUrl, name);
                     return ResultEnum.Success;
                 } catch (Exception e) {
                     ResultEnum ret = ErrorHandler(e, Record);
@@ -72,14 +70,12 @@ namespace LanteLix.TServiceBL {
             // Looks the directory up first and creates it only on a not-found exception, so an
             // existing directory is reused. Any other exception reaches the caller's retry loop.
             try {
-                WebDavResource ret = davfs.RINFO_GetDirectory(ParentUrl, name);
-                return ret;
+                return davfs.RINFO_GetDirectory(ParentUrl, name);
             } catch (TRemoteResourceNotFoundException) {
                 // The directory is read back after creation so the caller receives the server's
                 // resource, not just a success flag.
                 davfs.CreateCollection(parentinfo, name);
-                var retdir = davfs.RINFO_GetDirectory(ParentUrl, name);
-                return retdir;
+                return davfs.RINFO_GetDirectory(ParentUrl, name);
             }
         }
         /// <summary>
@@ -150,8 +146,7 @@ namespace LanteLix.TServiceBL {
             return RinfoGetDirectoryActionErrorProcess(davfs, dirname, RinfoGetDirectory2, out result);
         }
         private static WebDavResource RinfoGetDirectory2(WebDavControl davfs, string dirname) {
-            WebDavResource ret = davfs.RINFO_GetDirectory(dirname);
-            return ret;
+            return davfs.RINFO_GetDirectory(dirname);
         }
 
         private delegate List<WebDavResource> GetFilesAction(WebDavControl davfs, WebDavResource resource);
