@@ -192,31 +192,31 @@ namespace LanteLix.TServiceBL {
         /// the caller.
         /// </summary>
         private static ResultEnum ErrorHandler(Exception e, TRecord record, string LocalPath, string ServerPath, string ComputerName, string Item, ItemEnum ItemStat) {
-            int hr = 0;
+            int statusCode = 0;
             if (e is TRemoteResourceNotFoundException) {
-                hr = 404;
+                statusCode = 404;
             } else if (e is Rei.Fs.RemoteResourceNotFoundException) {
-                hr = 404;
+                statusCode = 404;
             } else if (e is TWebException) {
-                hr = ((TWebException)e).StatusCode;
+                statusCode = ((TWebException)e).StatusCode;
             } else {
                 throw e;
             }
             // The reaction comes from the core proxy: Success means retry, Skip moves to the next
             // item, Break stops the run. Kill also stops the run, and it sets the persistent stop
             // flag so later runs stop as well.
-            var ret = CoreProxyWrapper.HandleTransferError(hr);
+            var ret = CoreProxyWrapper.HandleTransferError(statusCode);
             if (!ret.Silent) {
                 var log = TLog.Create(null, "Jp.Zendebex.Client.Core.OperationManager.HandleTransferError");
                 if (record != null) {
-                    log.WriteLog(record.ID, TLog.StatusEnum.サーバーエラー, hr.ToString());
+                    log.WriteLog(record.ID, TLog.StatusEnum.サーバーエラー, statusCode.ToString());
                 } else if (LocalPath == null && ServerPath == null && ComputerName == null && Item == null) {
-                    log.WriteLog(null, TLog.StatusEnum.サーバーエラー, hr.ToString());
+                    log.WriteLog(null, TLog.StatusEnum.サーバーエラー, statusCode.ToString());
                 } else {
                     // With path details but no record, a placeholder record is written so the log
                     // entry has an ID to attach to.
                     TRecord dummy = DummyRecord(LocalPath, ServerPath, ComputerName, Item, ItemStat);
-                    log.WriteLog(dummy.ID, TLog.StatusEnum.サーバーエラー, hr.ToString());
+                    log.WriteLog(dummy.ID, TLog.StatusEnum.サーバーエラー, statusCode.ToString());
                 }
             }
             if (ret.Kind == ErrorReactionKind.Break) return ResultEnum.Break;
