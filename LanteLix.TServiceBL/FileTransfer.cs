@@ -145,8 +145,7 @@ namespace LanteLix.TServiceBL {
             foreach (var record in recordsCreateServerDirEmpty) {
                 SpeedWait.Wait処理();
                 if (中断確認()) return false;
-                long parentId = record.ペアレントID.Value;
-                var pr = TRecord.GetOne(parentId);
+                var pr = TRecord.GetOne(record.ペアレントID.Value);
                 WebDavResource parent = null;
                 var ret = DavfsWrapper.RinfoGetDirectory(davfs, pr.サーバパス, out parent);
                 if (ret == DavfsWrapper.ResultEnum.Success) {
@@ -167,8 +166,7 @@ namespace LanteLix.TServiceBL {
             foreach (var record in recordsUpload) {
                 SpeedWait.Wait処理();
                 if (中断確認()) return false;
-                long parentId = record.ペアレントID.Value;
-                var pr = TRecord.GetOne(parentId);
+                var pr = TRecord.GetOne(record.ペアレントID.Value);
                 WebDavResource parent = null;
                 var ret = DavfsWrapper.RinfoGetDirectory(davfs, pr.サーバパス, out parent);
                 if (ret == DavfsWrapper.ResultEnum.Success) {
