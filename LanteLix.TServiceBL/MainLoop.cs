@@ -170,14 +170,14 @@ namespace LanteLix.TServiceBL
                         {
                             case TTask.UpDownStatusEnum.Upload:
                                 {
-                                    var tmp = new TaskUpload();
-                                    tmp.Scanning(Setting, log, task);
+                                    var upload = new TaskUpload();
+                                    upload.Scanning(Setting, log, task);
                                     break;
                                 }
                             case TTask.UpDownStatusEnum.Download:
                                 {
-                                    var tmp = new TaskDownSync();
-                                    tmp.Execute(Setting, log, task);
+                                    var downSync = new TaskDownSync();
+                                    downSync.Execute(Setting, log, task);
                                     break;
                                 }
                             default:
