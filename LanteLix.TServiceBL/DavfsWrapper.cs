@@ -40,9 +40,7 @@ namespace LanteLix.TServiceBL {
             result = null;
             for (int t = 0; t < RetryMax; t++) {
                 try {
-                    WebDavResource _result = null;
-                    _result = CreateAndGetDirectory2(Record, davfs, parentinfo, ParentUrl, name);
-                    result = _result;
+                    result = CreateAndGetDirectory2(Record, davfs, parentinfo, ParentUrl, name);
                     return ResultEnum.Success;
                 } catch (Exception e) {
                     ResultEnum ret = ErrorHandler(e, Record);
@@ -72,14 +70,12 @@ namespace LanteLix.TServiceBL {
             // Looks the directory up first and creates it only on a not-found exception, so an
             // existing directory is reused. Any other exception reaches the caller's retry loop.
             try {
-                WebDavResource ret = davfs.RINFO_GetDirectory(ParentUrl, name);
-                return ret;
+                return davfs.RINFO_GetDirectory(ParentUrl, name);
             } catch (TRemoteResourceNotFoundException) {
                 // The directory is read back after creation so the caller receives the server's
                 // resource, not just a success flag.
                 davfs.CreateCollection(parentinfo, name);
-                var retdir = davfs.RINFO_GetDirectory(ParentUrl, name);
-                return retdir;
+                return davfs.RINFO_GetDirectory(ParentUrl, name);
             }
         }
         /// <summary>
@@ -150,8 +146,7 @@ namespace LanteLix.TServiceBL {
             return RinfoGetDirectoryActionErrorProcess(davfs, dirname, RinfoGetDirectory2, out result);
         }
         private static WebDavResource RinfoGetDirectory2(WebDavControl davfs, string dirname) {
-            WebDavResource ret = davfs.RINFO_GetDirectory(dirname);
-            return ret;
+            return davfs.RINFO_GetDirectory(dirname);
         }
 
         private delegate List<WebDavResource> GetFilesAction(WebDavControl davfs, WebDavResource resource);
@@ -197,31 +192,31 @@ namespace LanteLix.TServiceBL {
         /// the caller.
         /// </summary>
         private static ResultEnum ErrorHandler(Exception e, TRecord record, string LocalPath, string ServerPath, string ComputerName, string Item, ItemEnum ItemStat) {
-            int hr = 0;
+            int statusCode = 0;
             if (e is TRemoteResourceNotFoundException) {
-                hr = 404;
+                statusCode = 404;
             } else if (e is Rei.Fs.RemoteResourceNotFoundException) {
-                hr = 404;
+                statusCode = 404;
             } else if (e is TWebException) {
-                hr = ((TWebException)e).StatusCode;
+                statusCode = ((TWebException)e).StatusCode;
             } else {
                 throw e;
             }
             // The reaction comes from the core proxy: Success means retry, Skip moves to the next
             // item, Break stops the run. Kill also stops the run, and it sets the persistent stop
             // flag so later runs stop as well.
-            var ret = CoreProxyWrapper.HandleTransferError(hr);
+            var ret = CoreProxyWrapper.HandleTransferError(statusCode);
             if (!ret.Silent) {
                 var log = TLog.Create(null, "Jp.Zendebex.Client.Core.OperationManager.HandleTransferError");
                 if (record != null) {
-                    log.WriteLog(record.ID, TLog.StatusEnum.サーバーエラー, hr.ToString());
+                    log.WriteLog(record.ID, TLog.StatusEnum.サーバーエラー, statusCode.ToString());
                 } else if (LocalPath == null && ServerPath == null && ComputerName == null && Item == null) {
-                    log.WriteLog(null, TLog.StatusEnum.サーバーエラー, hr.ToString());
+                    log.WriteLog(null, TLog.StatusEnum.サーバーエラー, statusCode.ToString());
                 } else {
                     // With path details but no record, a placeholder record is written so the log
                     // entry has an ID to attach to.
                     TRecord dummy = DummyRecord(LocalPath, ServerPath, ComputerName, Item, ItemStat);
-                    log.WriteLog(dummy.ID, TLog.StatusEnum.サーバーエラー, hr.ToString());
+                    log.WriteLog(dummy.ID, TLog.StatusEnum.サーバーエラー, statusCode.ToString());
                 }
             }
             if (ret.Kind == ErrorReactionKind.Break) return ResultEnum.Break;

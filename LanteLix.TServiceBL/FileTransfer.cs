@@ -145,8 +145,7 @@ namespace LanteLix.TServiceBL {
             foreach (var record in recordsCreateServerDirEmpty) {
                 SpeedWait.Wait処理();
                 if (中断確認()) return false;
-                long parentId = record.ペアレントID.Value;
-                var pr = TRecord.GetOne(parentId);
+                var pr = TRecord.GetOne(record.ペアレントID.Value);
                 WebDavResource parent = null;
                 var ret = DavfsWrapper.RinfoGetDirectory(davfs, pr.サーバパス, out parent);
                 if (ret == DavfsWrapper.ResultEnum.Success) {
@@ -167,8 +166,7 @@ namespace LanteLix.TServiceBL {
             foreach (var record in recordsUpload) {
                 SpeedWait.Wait処理();
                 if (中断確認()) return false;
-                long parentId = record.ペアレントID.Value;
-                var pr = TRecord.GetOne(parentId);
+                var pr = TRecord.GetOne(record.ペアレントID.Value);
                 WebDavResource parent = null;
                 var ret = DavfsWrapper.RinfoGetDirectory(davfs, pr.サーバパス, out parent);
                 if (ret == DavfsWrapper.ResultEnum.Success) {
@@ -261,7 +259,7 @@ namespace LanteLix.TServiceBL {
                         if (ret == DavfsWrapper.ResultEnum.Success) {
                             int bufsize = (int)TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.UpDownUnitSize);
                             byte[] buf = new byte[bufsize];
-                            int cnt = 0, n;
+                            int n;
                             while (true) {
                                 SpeedWait.Wait処理();
                                 // A stop in mid-file leaves the local file partly written, and the
@@ -270,11 +268,9 @@ namespace LanteLix.TServiceBL {
                                 n = stream.Read(buf, 0, buf.Length);
                                 if (n == 0) break;
                                 fs.Write(buf, 0, n);
-                                cnt += n;
                             }
                             fs.SetLength(fs.Position);
-                            var retclose = DavfsWrapper.CloseStream(stream);
-                            return retclose;
+                            return DavfsWrapper.CloseStream(stream);
                         }
                         else {
                             return ret;
@@ -331,7 +327,6 @@ namespace LanteLix.TServiceBL {
                         if (ret == DavfsWrapper.ResultEnum.Success) {
                             int bufsize = (int)TKeyValueStore.GetValueLong(TKeyValueStore.KeyNameEnum.UpDownUnitSize);
                             byte[] buf = new byte[bufsize];
-                            int cnt = 0;
                             while (true) {
                                 SpeedWait.Wait処理();
                                 // A stop in mid-upload leaves the server stream to the close below.
@@ -339,10 +334,8 @@ namespace LanteLix.TServiceBL {
                                 int n = fs.Read(buf, 0, buf.Length);
                                 if (n == 0) break;
                                 stream.Write(buf, 0, n);
-                                cnt += n;
                             }
-                            var retclose = DavfsWrapper.CloseStream(stream);
-                            return retclose;
+                            return DavfsWrapper.CloseStream(stream);
                         }
                         else {
                             return ret;

@@ -13,7 +13,7 @@ namespace LanteLix.TServiceBL
 {
 	public class TaskUpload
 	{
-		KeyValuePair<bool, TClient.TServiceDB.SpecialType>[] SpecialTypes;
+		KeyValuePair<bool, SpecialType>[] SpecialTypes;
 		List<KeyValuePair<int, string>> ExceptionFolders { get; set; }
 		List<KeyValuePair<string, string>> KnownFolders { get; set; }
 
@@ -23,10 +23,10 @@ namespace LanteLix.TServiceBL
 			KnownFolders = new List<KeyValuePair<string, string>>();
 			// One slot for each SpecialType value 0 to 5, all disabled until Scanning turns them
 			// on.
-			SpecialTypes = new KeyValuePair<bool, TClient.TServiceDB.SpecialType>[6];
+			SpecialTypes = new KeyValuePair<bool, SpecialType>[6];
 			for (int i = 0; i < SpecialTypes.Length; i++)
 			{
-				SpecialTypes[i] = new KeyValuePair<bool, TClient.TServiceDB.SpecialType>(false, (TClient.TServiceDB.SpecialType)i);
+				SpecialTypes[i] = new KeyValuePair<bool, SpecialType>(false, (SpecialType)i);
 			}
 		}
 
@@ -38,10 +38,10 @@ namespace LanteLix.TServiceBL
 			// instance scans more than once.
 			foreach (TTask.TTaskChild exc in  task.対象外ディレクトリ)
 			{
-				ExceptionFolders.Add(new KeyValuePair<int,string>(9999, exc.path));
+				ExceptionFolders.Add(new KeyValuePair<int,string>((int)ExceptionFolderEnum.OTHER, exc.path));
 			}
 
-			string[] x = new string[2];
+			string[] folderPaths = new string[2];
 			List<string> targets = new List<string>();
 			foreach (TTask.TTaskChild child in task.処理対象ディレクトリ)
 			{
@@ -56,13 +56,13 @@ namespace LanteLix.TServiceBL
 				TClient.TServiceDB.SpeedWait.Wait処理();
 				if (中断確認()) return;
 				
-				StatusToFolderPaths(child.path, KnownFolders, ref x);
+				StatusToFolderPaths(child.path, KnownFolders, ref folderPaths);
 
 				// Only the values 0 to 5 mark a special folder, matching the six slots filled in
 				// the constructor. Other strings are ignored.
 				if (Int32.TryParse(child.path, out intspecial) && intspecial >= 0 && intspecial <= 5)
 				{
-					SpecialTypes[intspecial] = new KeyValuePair<bool, TClient.TServiceDB.SpecialType>(true, (TClient.TServiceDB.SpecialType)intspecial);
+					SpecialTypes[intspecial] = new KeyValuePair<bool, SpecialType>(true, (SpecialType)intspecial);
 				}
 			}
 
@@ -70,7 +70,7 @@ namespace LanteLix.TServiceBL
 			{
 				TClient.TServiceDB.SpeedWait.Wait処理();
 				if (中断確認()) return;
-				if (System.IO.Directory.Exists(target))
+				if (Directory.Exists(target))
 				{
 					TRecord top = TRecord.GetTop(task.RepositoryId, log);
 					TRecord root = GetRoot(top, target, log);
@@ -88,13 +88,13 @@ namespace LanteLix.TServiceBL
 				if (special.Key)
 				{
 					int st = (int)special.Value;
-					// Fills x with every known-folder path stored under this special folder's
-					// name. When the name has no entry, x is an empty array and nothing is
+					// Fills folderPaths with every known-folder path stored under this special folder's
+					// name. When the name has no entry, folderPaths is an empty array and nothing is
 					// scanned.
-					StatusToFolderPaths(st.ToString(), KnownFolders, ref x);
+					StatusToFolderPaths(st.ToString(), KnownFolders, ref folderPaths);
 
 					TRecord top = TRecord.GetTop(task.RepositoryId, log);
-					foreach (string s in x)
+					foreach (string s in folderPaths)
 					{
 						var value = new KeyValuePair<string,string>(SpecialTypeToName((int)special.Value), s);
 						TRecord home = GetHome(top, value, log);
@@ -170,7 +170,7 @@ namespace LanteLix.TServiceBL
 						}
 						else
 						{
-							string name = System.IO.Path.GetFileName(path);
+							string name = Path.GetFileName(path);
 							var f = RecordRegistration(parent, name, ItemEnum.Dir, path, null, null, log);
 							cp = f;
 							DBUpdateDirs(f, log);
@@ -189,14 +189,14 @@ namespace LanteLix.TServiceBL
 
 		static string[] GetDirectories(string ローカル絶対パス)
 		{
-			var all = System.IO.Directory.GetDirectories(ローカル絶対パス);
+			var all = Directory.GetDirectories(ローカル絶対パス);
 			var paths = new List<string>();
 			foreach (var path in all) 
 			{
 				// Reparse points such as junctions and symbolic links are skipped, so the
 				// recursive scan cannot loop back into a folder or leave the chosen tree.
-				var attr = System.IO.File.GetAttributes(path);
-				if ((attr & System.IO.FileAttributes.ReparsePoint) == 0)
+				var attr = File.GetAttributes(path);
+				if ((attr & FileAttributes.ReparsePoint) == 0)
 				{
 					paths.Add(path);
 				}
@@ -205,8 +205,7 @@ namespace LanteLix.TServiceBL
 		}
 		static string[] GetFiles(string ローカル絶対パス)
 		{
-			string[] paths = System.IO.Directory.GetFiles(ローカル絶対パス);
-			return paths;
+			return Directory.GetFiles(ローカル絶対パス);
 		}
 
 		void DBUpdateFiles(TRecord parent, TClient.TServiceDB.TLog log)
@@ -225,7 +224,7 @@ namespace LanteLix.TServiceBL
 				{
 					TClient.TServiceDB.SpeedWait.Wait処理();
 					if (中断確認()) return;
-					System.IO.FileInfo fi = new System.IO.FileInfo(file);
+					FileInfo fi = new FileInfo(file);
 					find = datas.Find(data => file.Equals(data.ローカル絶対パス, StringComparison.OrdinalIgnoreCase));
 					if (find != null)
 					{
@@ -235,7 +234,7 @@ namespace LanteLix.TServiceBL
 						if (find.サイズ != fi.Length || find.更新日時 == null || find.更新日時 != fi.LastWriteTime)
 						{
 							find.アップロード対象();
-							TClient.TServiceDB.TCurrentStatus.FileScanCount();
+							TCurrentStatus.FileScanCount();
 						}
 					}
 					if (find == null)
@@ -267,8 +266,7 @@ namespace LanteLix.TServiceBL
 			{
 				if (data.アイテムステータス == status)
 				{
-					// Despite its name, this flag is true when no matching path exists on disk.
-					bool isExsist = true;
+					bool isMissing = true;
 					foreach (string path in paths)
 					{
 						// This match is case-sensitive and exact, unlike the OrdinalIgnoreCase
@@ -277,11 +275,11 @@ namespace LanteLix.TServiceBL
 						// deletion.
 						if (data.ローカル絶対パス.Equals(path))
 						{
-							isExsist = false;
+							isMissing = false;
 							break;
 						}
 					}
-					if (isExsist)
+					if (isMissing)
 					{
 						// 存在しない項目について
 						DBDelete(data);
@@ -298,9 +296,9 @@ namespace LanteLix.TServiceBL
 		{
 			parent.サーバ削除();
 			TCurrentStatus.FileScanCount();
-			var x = new TRecord();
-			x.ペアレントID = parent.ID;
-			var datas = TRecord.GetChildren(x);
+			var find = new TRecord();
+			find.ペアレントID = parent.ID;
+			var datas = TRecord.GetChildren(find);
 			foreach (TRecord data in datas)
 			{
 				DBDelete(data);
@@ -317,14 +315,13 @@ namespace LanteLix.TServiceBL
 		{
 			var record = new TRecord();
 			record.ペアレントID = parent.ID;
-			List<TRecord> top = TRecord.GetChildren(record);
+			List<TRecord> children = TRecord.GetChildren(record);
 			// Children are matched by item name ignoring case. When several match, the first one
 			// is returned.
-			TRecord find = top.Find(rec => rec.アイテム名.Equals(name, StringComparison.OrdinalIgnoreCase));
-			return find;
+			return children.Find(rec => rec.アイテム名.Equals(name, StringComparison.OrdinalIgnoreCase));
 		}
 
-		TRecord GetRoot(TRecord top, string x, TClient.TServiceDB.TLog log)
+		TRecord GetRoot(TRecord top, string target, TClient.TServiceDB.TLog log)
 		{
 			var h = "root";
 			
@@ -335,7 +332,7 @@ namespace LanteLix.TServiceBL
 				find = RecordRegistration(top, RootEnum.NONE, h, ItemEnum.Root, null, null, null, log);
 			}
 
-			var root = Path.GetPathRoot(x).ToUpper();
+			var root = Path.GetPathRoot(target).ToUpper();
 			RootEnum csidl = CSIDLfromDriveLetter(root);
 
 			TRecord rec = new TRecord();
@@ -355,7 +352,7 @@ namespace LanteLix.TServiceBL
 			}
 		}
 
-		TRecord GetHome(TRecord top, KeyValuePair<string, string> x, TClient.TServiceDB.TLog log)
+		TRecord GetHome(TRecord top, KeyValuePair<string, string> folder, TClient.TServiceDB.TLog log)
 		{
 			var h = "home";
 
@@ -369,15 +366,15 @@ namespace LanteLix.TServiceBL
 			TRecord rec = new TRecord();
 			rec.ペアレントID = find.ID;
 			List<TRecord> datas = TRecord.GetChildren(rec);
-			TRecord find2 = datas.Find(d => x.Key.Equals(d.アイテム名, StringComparison.OrdinalIgnoreCase));
+			TRecord find2 = datas.Find(d => folder.Key.Equals(d.アイテム名, StringComparison.OrdinalIgnoreCase));
 			if (find2 != null)
 			{
 				return find2;
 			}
 			else
 			{
-				RootEnum csidl = SpecialTypeToRootEnum(StringToSpecialType(x.Key));
-				return RecordRegistration(find, csidl, x.Key, ItemEnum.Dir, x.Value, null, null, log);
+				RootEnum csidl = SpecialTypeToRootEnum(StringToSpecialType(folder.Key));
+				return RecordRegistration(find, csidl, folder.Key, ItemEnum.Dir, folder.Value, null, null, log);
 			}
 		}
 
@@ -438,7 +435,7 @@ namespace LanteLix.TServiceBL
 		{
 			var strs = root[0].ToString().ToUpper().ToCharArray();
 			var c = strs[0];
-			int i = (int)c;
+			int i = c;
 			// Maps the drive letter of a path root to a RootEnum value counting from 1, e.g. "C:\"
 			// gives 'C' (67) - 65 + 1 = 3. Only the first character is read, so the root must
 			// start with a letter.
@@ -446,14 +443,13 @@ namespace LanteLix.TServiceBL
 			return csidl;
 		}
 
-		TRecord Get目的地(TRecord root, string x, TClient.TServiceDB.TLog log)
+		TRecord Get目的地(TRecord root, string 目的地, TClient.TServiceDB.TLog log)
 		{
-			return Get目的地(root, x, root.ローカル絶対パス, log);
+			return Get目的地(root, 目的地, root.ローカル絶対パス, log);
 		}
 
 		TRecord Get目的地(TRecord parent, string 目的地, string 処理中path, TClient.TServiceDB.TLog log)
 		{
-			var cp = parent;
 			// The target must begin with the path already processed. The remainder is split on
 			// directory separators, and a leading empty segment from the separator is skipped, so
 			// each call goes down exactly one level.
@@ -482,7 +478,6 @@ namespace LanteLix.TServiceBL
 				}
 
 				RootEnum csidl = parent.ルート種類;
-				var sp = parent.サーバパス;
 
 				// If an intermediate folder on the way to the target is an exception, null is
 				// returned and nothing below it is registered.
@@ -494,8 +489,6 @@ namespace LanteLix.TServiceBL
 						return null;
 					}
 				}
-
-				ItemEnum item = ItemEnum.Dir;
 
 				var find = new TRecord();
 				find.ペアレントID = parent.ID;
@@ -510,28 +503,24 @@ namespace LanteLix.TServiceBL
 					}
 				}
 
-				parent.サーバパス = sp;
-
-					var x2d = RecordRegistration(parent, csidl, childDisp, item, nextpath, null, null, log);
-					cp = x2d;
+					var child = RecordRegistration(parent, csidl, childDisp, ItemEnum.Dir, nextpath, null, null, log);
 
 				// Recursion ends once the built path equals the target exactly, as an ordinal
 				// comparison. This relies on the target being lowercased to match the path built
 				// from the lowercased input.
 				if (nextpath == 目的地)
 				{
-					return x2d;
+					return child;
 				}
 				else
 				{
 					try
 					{
-						var nr = Get目的地(x2d, 目的地, nextpath, log);
-						return nr;
+						return Get目的地(child, 目的地, nextpath, log);
 					}
 					catch (UnauthorizedAccessException error)
 					{
-						log.WriteLog(cp.ID, TClient.TServiceDB.TLog.StatusEnum.エラー発生, error.Message);
+						log.WriteLog(child.ID, TClient.TServiceDB.TLog.StatusEnum.エラー発生, error.Message);
 					}
 					return null;
 				}
@@ -591,12 +580,12 @@ namespace LanteLix.TServiceBL
 
 				// Known folders are matched by exact key, so the names in the switch above must
 				// match the keys TKnownFolders returns.
-				List<KeyValuePair<string, string>> x1 = KnownFolders.FindAll(x => x.Key == special);
-				foreach (KeyValuePair<string, string> x0 in x1)
+				List<KeyValuePair<string, string>> matches = KnownFolders.FindAll(x => x.Key == special);
+				foreach (KeyValuePair<string, string> match in matches)
 				{
-					if (x0.Value != null)
+					if (match.Value != null)
 					{
-						paths1.Add(x0.Value);
+						paths1.Add(match.Value);
 					}
 				}
 				paths = paths1.ToArray();
