@@ -31,7 +31,7 @@ namespace Jp.Zendebex.Client.Launcher
 			this.InitializeMainMenuStrip();
 			this.InitializeNotifyIcon();
 
-			this.FormClosing += (@event, sender) =>
+			this.FormClosing += (sender, @event) =>
 			{
 				// The tray icon is hidden on close so it does not stay in the tray after the form
 				// is gone.
