@@ -85,11 +85,11 @@ namespace Jp.Zendebex.Client.Launcher
 
 			// 転送ボタン
 			{
-				var toolStripButtonItem = new ToolStripValueSelectItem<bool>( "転送 ({0})" );
+				var transferItem = new ToolStripValueSelectItem<bool>( "転送 ({0})" );
 
-				toolStripButtonItem.Add( "有効", true );
-				toolStripButtonItem.Add( "無効", false );
-				toolStripButtonItem.ValueChange += ( sender, value ) =>
+				transferItem.Add( "有効", true );
+				transferItem.Add( "無効", false );
+				transferItem.ValueChange += ( sender, value ) =>
 				{
 					if( value )
 					{
@@ -101,33 +101,33 @@ namespace Jp.Zendebex.Client.Launcher
 					}
 				};
 
-				this.MainMenuStrip.Items.Add( toolStripButtonItem );
+				this.MainMenuStrip.Items.Add( transferItem );
 				this.MainMenuStrip.Opening += ( sender, @event ) =>
 				{
 					// The caption is re-read from the core each time the menu opens, so it also
 					// reflects transfer changes made elsewhere.
-					toolStripButtonItem.UpdateText( Program.Instance.Core.Transfer.IsWorking() );
+					transferItem.UpdateText( Program.Instance.Core.Transfer.IsWorking() );
 				};
 			}
 
 			// 転送速度
 			{
-				var toolStripButtonItem = new ToolStripValueSelectItem<SpeedKind>( "速度 ({0})" );
+				var speedItem = new ToolStripValueSelectItem<SpeedKind>( "速度 ({0})" );
 
-				toolStripButtonItem.Add( "最高速", SpeedKind.Fast );
-				toolStripButtonItem.Add( "通常", SpeedKind.Middle );
-				toolStripButtonItem.Add( "低速", SpeedKind.Slow );
-				toolStripButtonItem.Add( "最低速", SpeedKind.VerySlow );
+				speedItem.Add( "最高速", SpeedKind.Fast );
+				speedItem.Add( "通常", SpeedKind.Middle );
+				speedItem.Add( "低速", SpeedKind.Slow );
+				speedItem.Add( "最低速", SpeedKind.VerySlow );
 
-				toolStripButtonItem.ValueChange += ( sender, value ) =>
+				speedItem.ValueChange += ( sender, value ) =>
 				{
 					Program.Instance.Core.Transfer.UpdateSpeed( value );
 				};
 
-				this.MainMenuStrip.Items.Add( toolStripButtonItem );
+				this.MainMenuStrip.Items.Add( speedItem );
 				this.MainMenuStrip.Opening += ( sender, @event ) =>
 				{
-					toolStripButtonItem.UpdateText( Program.Instance.Core.Transfer.GetSpeed() );
+					speedItem.UpdateText( Program.Instance.Core.Transfer.GetSpeed() );
 				};
 			}
 
