@@ -180,8 +180,7 @@ namespace Jp.Zendebex.Client.ControlPanel {
 			// The initial view is stored only on Save, unlike the document root, which is stored
 			// as soon as a folder is picked.
 			this._applicationInitialViewSaveButton.Click += delegate(object sender, EventArgs e) {
-				string viewLink = this._applicationInitialViewTextBox.Text;
-				Settings.Application_InitialView = viewLink;
+				Settings.Application_InitialView = this._applicationInitialViewTextBox.Text;
 			};
 		}
 
