@@ -43,7 +43,7 @@ namespace Jp.Zendebex.Client.ControlPanel {
 
 		public DebugForm(MainForm mainForm) {
 			_mainForm = mainForm;
-			_newLine = System.Environment.NewLine;
+			_newLine = Environment.NewLine;
 			this.InitializeComponent();
 			// With no main form (the parameterless constructor), the console, browser and
 			// application handlers are never wired, so MainForm.WebBrowser is never dereferenced.
@@ -144,14 +144,14 @@ namespace Jp.Zendebex.Client.ControlPanel {
 
 		protected virtual void InitializeWebBrowser() {
 			this._webBrowserDebugDefaultButton.Click += delegate(object sender, EventArgs e) {
-				DialogResult result = MessageBox.Show(this, "This action causes settings change to DEBUG default!", "Confirmation", System.Windows.Forms.MessageBoxButtons.OKCancel);
-				if (result == System.Windows.Forms.DialogResult.OK) {
+				DialogResult result = MessageBox.Show(this, "This action causes settings change to DEBUG default!", "Confirmation", MessageBoxButtons.OKCancel);
+				if (result == DialogResult.OK) {
 					this.WebBrowserDebug = true;
 				}
 			};
 			this._webBrowserReleaseDefaultButton.Click += delegate(object sender, EventArgs e) {
-				DialogResult result = MessageBox.Show(this, "This action causes settings change to RELEASE default!", "Confirmation", System.Windows.Forms.MessageBoxButtons.OKCancel);
-				if (result == System.Windows.Forms.DialogResult.OK) {
+				DialogResult result = MessageBox.Show(this, "This action causes settings change to RELEASE default!", "Confirmation", MessageBoxButtons.OKCancel);
+				if (result == DialogResult.OK) {
 					this.WebBrowserDebug = false;
 				}
 			};
