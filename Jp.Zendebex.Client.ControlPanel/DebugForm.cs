@@ -23,7 +23,7 @@ namespace Jp.Zendebex.Client.ControlPanel {
 		private Panel _consoleControlPanel;
 		private Button _consoleEvaluateButton;
 		private Button _consoleClearInputButton;
-		private Button _consoleClearOntputButton;
+		private Button _consoleClearOutputButton;
 		private GroupBox _webBrowserGroupBox;
 		private CheckBox _webBrowserAllowWebBrowserDropCheckBox;
 		private Button _webBrowserReleaseDefaultButton;
@@ -133,7 +133,7 @@ namespace Jp.Zendebex.Client.ControlPanel {
 					this.WriteLine(evaluate.ToString().Replace("\r\n", "\n").Replace("\n", "\r\n"));
 				}
 			};
-			this._consoleClearOntputButton.Click += delegate(object sender, EventArgs e) {
+			this._consoleClearOutputButton.Click += delegate(object sender, EventArgs e) {
 				this._consoleOutputTextBox.Clear();
 			};
 			this._consoleClearInputButton.Click += delegate(object sender, EventArgs e) {
@@ -208,7 +208,7 @@ namespace Jp.Zendebex.Client.ControlPanel {
             this._consoleInputTextBox = new System.Windows.Forms.TextBox();
             this._consoleControlPanel = new System.Windows.Forms.Panel();
             this._consoleClearInputButton = new System.Windows.Forms.Button();
-            this._consoleClearOntputButton = new System.Windows.Forms.Button();
+            this._consoleClearOutputButton = new System.Windows.Forms.Button();
             this._consoleEvaluateButton = new System.Windows.Forms.Button();
             this._settingTabPage = new System.Windows.Forms.TabPage();
             this._applicationGroupBox = new System.Windows.Forms.GroupBox();
@@ -312,7 +312,7 @@ namespace Jp.Zendebex.Client.ControlPanel {
             // _consoleControlPanel
             // 
             this._consoleControlPanel.Controls.Add(this._consoleClearInputButton);
-            this._consoleControlPanel.Controls.Add(this._consoleClearOntputButton);
+            this._consoleControlPanel.Controls.Add(this._consoleClearOutputButton);
             this._consoleControlPanel.Controls.Add(this._consoleEvaluateButton);
             this._consoleControlPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
             this._consoleControlPanel.Location = new System.Drawing.Point(0, 109);
@@ -330,15 +330,15 @@ namespace Jp.Zendebex.Client.ControlPanel {
             this._consoleClearInputButton.Text = "Clear Input";
             this._consoleClearInputButton.UseVisualStyleBackColor = true;
             // 
-            // _consoleClearOntputButton
+            // _consoleClearOutputButton
             // 
-            this._consoleClearOntputButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this._consoleClearOntputButton.Location = new System.Drawing.Point(412, 6);
-            this._consoleClearOntputButton.Name = "_consoleClearOntputButton";
-            this._consoleClearOntputButton.Size = new System.Drawing.Size(100, 23);
-            this._consoleClearOntputButton.TabIndex = 1;
-            this._consoleClearOntputButton.Text = "Clear Log";
-            this._consoleClearOntputButton.UseVisualStyleBackColor = true;
+            this._consoleClearOutputButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this._consoleClearOutputButton.Location = new System.Drawing.Point(412, 6);
+            this._consoleClearOutputButton.Name = "_consoleClearOutputButton";
+            this._consoleClearOutputButton.Size = new System.Drawing.Size(100, 23);
+            this._consoleClearOutputButton.TabIndex = 1;
+            this._consoleClearOutputButton.Text = "Clear Log";
+            this._consoleClearOutputButton.UseVisualStyleBackColor = true;
             // 
             // _consoleEvaluateButton
             // 
