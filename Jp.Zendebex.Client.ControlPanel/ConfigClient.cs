@@ -121,8 +121,7 @@ namespace Jp.Zendebex.Client.ControlPanel
         {
             // The client configuration is loaded again on each call, so changes made since are
             // seen.
-            ClientConfig config = Config.LoadClientConfig();
-            return config.Tasks;
+            return Config.LoadClientConfig().Tasks;
         }
         public string InvokeGetTasks()
         {
