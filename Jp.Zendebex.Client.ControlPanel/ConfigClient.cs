@@ -50,7 +50,7 @@ namespace Jp.Zendebex.Client.ControlPanel
         {
             // No separator is added after Config.Backend. Example: "B/" with versions 1 and 2
             // gives "B/1/2/html/".
-            get { return "" + Config.Backend + Core.MajorVersion + "/" + Core.MinorVersion + "/html/"; }
+            get { return Config.Backend + Core.MajorVersion + "/" + Core.MinorVersion + "/html/"; }
         }
 
         public string GetOwnerId()
