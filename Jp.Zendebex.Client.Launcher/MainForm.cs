@@ -28,7 +28,7 @@ namespace Jp.Zendebex.Client.Launcher
 		{
 			this.InitializeComponent();
 
-			this.InitializeMainMenuStrip();
+			this.InitializeNotifyContextMenuStrip();
 			this.InitializeNotifyIcon();
 
 			this.FormClosing += (sender, @event) =>
@@ -43,7 +43,7 @@ namespace Jp.Zendebex.Client.Launcher
 
 		#region property
 
-		public ContextMenuStrip MainMenuStrip => _notifyContextMenuStrip;
+		public ContextMenuStrip NotifyContextMenuStrip => _notifyContextMenuStrip;
 
 		public NotifyIcon NotifyIcon => _notifyIcon;
 
@@ -73,15 +73,15 @@ namespace Jp.Zendebex.Client.Launcher
 
 		#region protected function
 
-		protected virtual void InitializeMainMenuStrip()
+		protected virtual void InitializeNotifyContextMenuStrip()
 		{
 			// コントロールパネル
-			this.MainMenuStrip.Items.Add( new ToolStripButtonItem( "コントロールパネル", ( sender, @event ) =>
+			this.NotifyContextMenuStrip.Items.Add( new ToolStripButtonItem( "コントロールパネル", ( sender, @event ) =>
 			 {
 				 this.LaunchControlPanel();
 			 } ) );
 
-			this.MainMenuStrip.Items.Add( new ToolStripSeparator() );
+			this.NotifyContextMenuStrip.Items.Add( new ToolStripSeparator() );
 
 			// 転送ボタン
 			{
@@ -101,8 +101,8 @@ namespace Jp.Zendebex.Client.Launcher
 					}
 				};
 
-				this.MainMenuStrip.Items.Add( transferItem );
-				this.MainMenuStrip.Opening += ( sender, @event ) =>
+				this.NotifyContextMenuStrip.Items.Add( transferItem );
+				this.NotifyContextMenuStrip.Opening += ( sender, @event ) =>
 				{
 					// The caption is re-read from the core each time the menu opens, so it also
 					// reflects transfer changes made elsewhere.
@@ -124,17 +124,17 @@ namespace Jp.Zendebex.Client.Launcher
 					Program.Instance.Core.Transfer.UpdateSpeed( value );
 				};
 
-				this.MainMenuStrip.Items.Add( speedItem );
-				this.MainMenuStrip.Opening += ( sender, @event ) =>
+				this.NotifyContextMenuStrip.Items.Add( speedItem );
+				this.NotifyContextMenuStrip.Opening += ( sender, @event ) =>
 				{
 					speedItem.UpdateText( Program.Instance.Core.Transfer.GetSpeed() );
 				};
 			}
 
-			this.MainMenuStrip.Items.Add( new ToolStripSeparator() );
+			this.NotifyContextMenuStrip.Items.Add( new ToolStripSeparator() );
 
 			// 終了
-			this.MainMenuStrip.Items.Add( new ToolStripButtonItem( "終了", ( sender, @event ) =>
+			this.NotifyContextMenuStrip.Items.Add( new ToolStripButtonItem( "終了", ( sender, @event ) =>
 			 {
 				 /*
 				  * メインFormはコントロールパネルを起動したのみで、
@@ -146,7 +146,7 @@ namespace Jp.Zendebex.Client.Launcher
 				 this.Close();
 			 } ) );
 
-			this.MainMenuStrip.PreviewKeyDown += ( sender, @event ) =>
+			this.NotifyContextMenuStrip.PreviewKeyDown += ( sender, @event ) =>
 			{
 				if( @event.Alt == false )
 				{
@@ -160,7 +160,7 @@ namespace Jp.Zendebex.Client.Launcher
 				User32.SetForegroundWindow( User32.GetDesktopWindow() );
 			};
 
-			this.MainMenuStrip.Closed += ( sender, @event ) =>
+			this.NotifyContextMenuStrip.Closed += ( sender, @event ) =>
 			{
 				/*
 				 * NotifyIconメニュー展開前にコントロールパネルをアクティブ化すると、

@@ -63,10 +63,10 @@ namespace Tests
         [Fact]
         public void TransferItemsSuspendAndResume()
         {
-            var transfer = _form.MainMenuStrip.Items.OfType<MainForm.ToolStripValueSelectItem<bool>>().Single();
+            var transfer = _form.NotifyContextMenuStrip.Items.OfType<MainForm.ToolStripValueSelectItem<bool>>().Single();
             // On the tray, Mono closes the shown menu before the item's Click runs.
-            _form.MainMenuStrip.Show(System.Drawing.Point.Empty);
-            _form.MainMenuStrip.Close(ToolStripDropDownCloseReason.ItemClicked);
+            _form.NotifyContextMenuStrip.Show(System.Drawing.Point.Empty);
+            _form.NotifyContextMenuStrip.Close(ToolStripDropDownCloseReason.ItemClicked);
 
             Click(SubItem(transfer, "無効"));
             Assert.False(TestSupport.Core.Transfer.IsWorking());
@@ -81,7 +81,7 @@ namespace Tests
         [Fact]
         public void SpeedItemSetsSpeed()
         {
-            var speed = _form.MainMenuStrip.Items.OfType<MainForm.ToolStripValueSelectItem<SpeedKind>>().Single();
+            var speed = _form.NotifyContextMenuStrip.Items.OfType<MainForm.ToolStripValueSelectItem<SpeedKind>>().Single();
 
             Click(SubItem(speed, "低速"));
 
@@ -97,8 +97,8 @@ namespace Tests
 
             Open();
 
-            var transfer = _form.MainMenuStrip.Items.OfType<MainForm.ToolStripValueSelectItem<bool>>().Single();
-            var speed = _form.MainMenuStrip.Items.OfType<MainForm.ToolStripValueSelectItem<SpeedKind>>().Single();
+            var transfer = _form.NotifyContextMenuStrip.Items.OfType<MainForm.ToolStripValueSelectItem<bool>>().Single();
+            var speed = _form.NotifyContextMenuStrip.Items.OfType<MainForm.ToolStripValueSelectItem<SpeedKind>>().Single();
             Assert.Equal("転送 (無効)", transfer.Text);
             Assert.Equal("速度 (最低速)", speed.Text);
             Assert.Equal(new[] { true, false }, transfer.DropDownItems.Cast<ToolStripItem>().Select(i => i.Enabled));
@@ -119,12 +119,12 @@ namespace Tests
         private void Open()
         {
             typeof(ToolStripDropDown).GetMethod("OnOpening", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(_form.MainMenuStrip, new object[] { new System.ComponentModel.CancelEventArgs() });
+                .Invoke(_form.NotifyContextMenuStrip, new object[] { new System.ComponentModel.CancelEventArgs() });
         }
 
         private ToolStripItem Item(string text)
         {
-            return _form.MainMenuStrip.Items.Cast<ToolStripItem>().First(i => i.Text == text);
+            return _form.NotifyContextMenuStrip.Items.Cast<ToolStripItem>().First(i => i.Text == text);
         }
 
         private static ToolStripItem SubItem(ToolStripMenuItem parent, string text)
