@@ -23,7 +23,7 @@ namespace Jp.Zendebex.Client.ControlPanel {
 		private Panel _consoleControlPanel;
 		private Button _consoleEvaluateButton;
 		private Button _consoleClearInputButton;
-		private Button _consoleClearOntputButton;
+		private Button _consoleClearOutputButton;
 		private GroupBox _webBrowserGroupBox;
 		private CheckBox _webBrowserAllowWebBrowserDropCheckBox;
 		private Button _webBrowserReleaseDefaultButton;
@@ -43,7 +43,7 @@ namespace Jp.Zendebex.Client.ControlPanel {
 
 		public DebugForm(MainForm mainForm) {
 			_mainForm = mainForm;
-			_newLine = System.Environment.NewLine;
+			_newLine = Environment.NewLine;
 			this.InitializeComponent();
 			// With no main form (the parameterless constructor), the console, browser and
 			// application handlers are never wired, so MainForm.WebBrowser is never dereferenced.
@@ -133,7 +133,7 @@ namespace Jp.Zendebex.Client.ControlPanel {
 					this.WriteLine(evaluate.ToString().Replace("\r\n", "\n").Replace("\n", "\r\n"));
 				}
 			};
-			this._consoleClearOntputButton.Click += delegate(object sender, EventArgs e) {
+			this._consoleClearOutputButton.Click += delegate(object sender, EventArgs e) {
 				this._consoleOutputTextBox.Clear();
 			};
 			this._consoleClearInputButton.Click += delegate(object sender, EventArgs e) {
@@ -144,14 +144,14 @@ namespace Jp.Zendebex.Client.ControlPanel {
 
 		protected virtual void InitializeWebBrowser() {
 			this._webBrowserDebugDefaultButton.Click += delegate(object sender, EventArgs e) {
-				DialogResult result = MessageBox.Show(this, "This action causes settings change to DEBUG default!", "Confirmation", System.Windows.Forms.MessageBoxButtons.OKCancel);
-				if (result == System.Windows.Forms.DialogResult.OK) {
+				DialogResult result = MessageBox.Show(this, "This action causes settings change to DEBUG default!", "Confirmation", MessageBoxButtons.OKCancel);
+				if (result == DialogResult.OK) {
 					this.WebBrowserDebug = true;
 				}
 			};
 			this._webBrowserReleaseDefaultButton.Click += delegate(object sender, EventArgs e) {
-				DialogResult result = MessageBox.Show(this, "This action causes settings change to RELEASE default!", "Confirmation", System.Windows.Forms.MessageBoxButtons.OKCancel);
-				if (result == System.Windows.Forms.DialogResult.OK) {
+				DialogResult result = MessageBox.Show(this, "This action causes settings change to RELEASE default!", "Confirmation", MessageBoxButtons.OKCancel);
+				if (result == DialogResult.OK) {
 					this.WebBrowserDebug = false;
 				}
 			};
@@ -180,8 +180,7 @@ namespace Jp.Zendebex.Client.ControlPanel {
 			// The initial view is stored only on Save, unlike the document root, which is stored
 			// as soon as a folder is picked.
 			this._applicationInitialViewSaveButton.Click += delegate(object sender, EventArgs e) {
-				string viewLink = this._applicationInitialViewTextBox.Text;
-				Settings.Application_InitialView = viewLink;
+				Settings.Application_InitialView = this._applicationInitialViewTextBox.Text;
 			};
 		}
 
@@ -209,7 +208,7 @@ namespace Jp.Zendebex.Client.ControlPanel {
             this._consoleInputTextBox = new System.Windows.Forms.TextBox();
             this._consoleControlPanel = new System.Windows.Forms.Panel();
             this._consoleClearInputButton = new System.Windows.Forms.Button();
-            this._consoleClearOntputButton = new System.Windows.Forms.Button();
+            this._consoleClearOutputButton = new System.Windows.Forms.Button();
             this._consoleEvaluateButton = new System.Windows.Forms.Button();
             this._settingTabPage = new System.Windows.Forms.TabPage();
             this._applicationGroupBox = new System.Windows.Forms.GroupBox();
@@ -313,7 +312,7 @@ namespace Jp.Zendebex.Client.ControlPanel {
             // _consoleControlPanel
             // 
             this._consoleControlPanel.Controls.Add(this._consoleClearInputButton);
-            this._consoleControlPanel.Controls.Add(this._consoleClearOntputButton);
+            this._consoleControlPanel.Controls.Add(this._consoleClearOutputButton);
             this._consoleControlPanel.Controls.Add(this._consoleEvaluateButton);
             this._consoleControlPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
             this._consoleControlPanel.Location = new System.Drawing.Point(0, 109);
@@ -331,15 +330,15 @@ namespace Jp.Zendebex.Client.ControlPanel {
             this._consoleClearInputButton.Text = "Clear Input";
             this._consoleClearInputButton.UseVisualStyleBackColor = true;
             // 
-            // _consoleClearOntputButton
+            // _consoleClearOutputButton
             // 
-            this._consoleClearOntputButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this._consoleClearOntputButton.Location = new System.Drawing.Point(412, 6);
-            this._consoleClearOntputButton.Name = "_consoleClearOntputButton";
-            this._consoleClearOntputButton.Size = new System.Drawing.Size(100, 23);
-            this._consoleClearOntputButton.TabIndex = 1;
-            this._consoleClearOntputButton.Text = "Clear Log";
-            this._consoleClearOntputButton.UseVisualStyleBackColor = true;
+            this._consoleClearOutputButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this._consoleClearOutputButton.Location = new System.Drawing.Point(412, 6);
+            this._consoleClearOutputButton.Name = "_consoleClearOutputButton";
+            this._consoleClearOutputButton.Size = new System.Drawing.Size(100, 23);
+            this._consoleClearOutputButton.TabIndex = 1;
+            this._consoleClearOutputButton.Text = "Clear Log";
+            this._consoleClearOutputButton.UseVisualStyleBackColor = true;
             // 
             // _consoleEvaluateButton
             // 

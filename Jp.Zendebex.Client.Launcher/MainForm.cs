@@ -28,10 +28,10 @@ namespace Jp.Zendebex.Client.Launcher
 		{
 			this.InitializeComponent();
 
-			this.InitializeMainMenuStrip();
+			this.InitializeNotifyContextMenuStrip();
 			this.InitializeNotifyIcon();
 
-			this.FormClosing += (@event, sender) =>
+			this.FormClosing += (sender, @event) =>
 			{
 				// The tray icon is hidden on close so it does not stay in the tray after the form
 				// is gone.
@@ -43,7 +43,7 @@ namespace Jp.Zendebex.Client.Launcher
 
 		#region property
 
-		public ContextMenuStrip MainMenuStrip => _notifyContextMenuStrip;
+		public ContextMenuStrip NotifyContextMenuStrip => _notifyContextMenuStrip;
 
 		public NotifyIcon NotifyIcon => _notifyIcon;
 
@@ -73,23 +73,23 @@ namespace Jp.Zendebex.Client.Launcher
 
 		#region protected function
 
-		protected virtual void InitializeMainMenuStrip()
+		protected virtual void InitializeNotifyContextMenuStrip()
 		{
 			// コントロールパネル
-			this.MainMenuStrip.Items.Add( new ToolStripButtonItem( "コントロールパネル", ( sender, @event ) =>
+			this.NotifyContextMenuStrip.Items.Add( new ToolStripButtonItem( "コントロールパネル", ( sender, @event ) =>
 			 {
 				 this.LaunchControlPanel();
 			 } ) );
 
-			this.MainMenuStrip.Items.Add( new ToolStripSeparator() );
+			this.NotifyContextMenuStrip.Items.Add( new ToolStripSeparator() );
 
 			// 転送ボタン
 			{
-				var toolStripButtonItem = new ToolStripValueSelectItem<bool>( "転送 ({0})" );
+				var transferItem = new ToolStripValueSelectItem<bool>( "転送 ({0})" );
 
-				toolStripButtonItem.Add( "有効", true );
-				toolStripButtonItem.Add( "無効", false );
-				toolStripButtonItem.ValueChange += ( sender, value ) =>
+				transferItem.Add( "有効", true );
+				transferItem.Add( "無効", false );
+				transferItem.ValueChange += ( sender, value ) =>
 				{
 					if( value )
 					{
@@ -101,40 +101,40 @@ namespace Jp.Zendebex.Client.Launcher
 					}
 				};
 
-				this.MainMenuStrip.Items.Add( toolStripButtonItem );
-				this.MainMenuStrip.Opening += ( sender, @event ) =>
+				this.NotifyContextMenuStrip.Items.Add( transferItem );
+				this.NotifyContextMenuStrip.Opening += ( sender, @event ) =>
 				{
 					// The caption is re-read from the core each time the menu opens, so it also
 					// reflects transfer changes made elsewhere.
-					toolStripButtonItem.UpdateText( Program.Instance.Core.Transfer.IsWorking() );
+					transferItem.UpdateText( Program.Instance.Core.Transfer.IsWorking() );
 				};
 			}
 
 			// 転送速度
 			{
-				var toolStripButtonItem = new ToolStripValueSelectItem<SpeedKind>( "速度 ({0})" );
+				var speedItem = new ToolStripValueSelectItem<SpeedKind>( "速度 ({0})" );
 
-				toolStripButtonItem.Add( "最高速", SpeedKind.Fast );
-				toolStripButtonItem.Add( "通常", SpeedKind.Middle );
-				toolStripButtonItem.Add( "低速", SpeedKind.Slow );
-				toolStripButtonItem.Add( "最低速", SpeedKind.VerySlow );
+				speedItem.Add( "最高速", SpeedKind.Fast );
+				speedItem.Add( "通常", SpeedKind.Middle );
+				speedItem.Add( "低速", SpeedKind.Slow );
+				speedItem.Add( "最低速", SpeedKind.VerySlow );
 
-				toolStripButtonItem.ValueChange += ( sender, value ) =>
+				speedItem.ValueChange += ( sender, value ) =>
 				{
 					Program.Instance.Core.Transfer.UpdateSpeed( value );
 				};
 
-				this.MainMenuStrip.Items.Add( toolStripButtonItem );
-				this.MainMenuStrip.Opening += ( sender, @event ) =>
+				this.NotifyContextMenuStrip.Items.Add( speedItem );
+				this.NotifyContextMenuStrip.Opening += ( sender, @event ) =>
 				{
-					toolStripButtonItem.UpdateText( Program.Instance.Core.Transfer.GetSpeed() );
+					speedItem.UpdateText( Program.Instance.Core.Transfer.GetSpeed() );
 				};
 			}
 
-			this.MainMenuStrip.Items.Add( new ToolStripSeparator() );
+			this.NotifyContextMenuStrip.Items.Add( new ToolStripSeparator() );
 
 			// 終了
-			this.MainMenuStrip.Items.Add( new ToolStripButtonItem( "終了", ( sender, @event ) =>
+			this.NotifyContextMenuStrip.Items.Add( new ToolStripButtonItem( "終了", ( sender, @event ) =>
 			 {
 				 /*
 				  * メインFormはコントロールパネルを起動したのみで、
@@ -146,7 +146,7 @@ namespace Jp.Zendebex.Client.Launcher
 				 this.Close();
 			 } ) );
 
-			this.MainMenuStrip.PreviewKeyDown += ( sender, @event ) =>
+			this.NotifyContextMenuStrip.PreviewKeyDown += ( sender, @event ) =>
 			{
 				if( @event.Alt == false )
 				{
@@ -160,7 +160,7 @@ namespace Jp.Zendebex.Client.Launcher
 				User32.SetForegroundWindow( User32.GetDesktopWindow() );
 			};
 
-			this.MainMenuStrip.Closed += ( sender, @event ) =>
+			this.NotifyContextMenuStrip.Closed += ( sender, @event ) =>
 			{
 				/*
 				 * NotifyIconメニュー展開前にコントロールパネルをアクティブ化すると、
