@@ -27,10 +27,10 @@ namespace Jp.Zendebex.Client.Core.Proxy {
         private MethodInvoker<bool> _transferErrorReactionSilent;
         private LogManager _logging;
         
-        internal static readonly string DefaultConStrSetting =
-            "Data Source=setting.db;Pooling=True;Max Pool Size=100;";
-        internal static readonly string DefaultConStrRecord =
-            "Data Source=record.db;Pooling=True;Max Pool Size=100;";
+        internal static readonly string DefaultConStrSetting = "Data " +
+            "Source=setting.db;Pooling=True;Max Pool Size=100;";
+        internal static readonly string DefaultConStrRecord = "Data Sourc" +
+            "e=record.db;Pooling=True;Max Pool Size=100;";
         internal readonly string MasterDatabase = "master.db";
         internal readonly string TransactionDatabase = "transaction.db";
         internal static readonly object[] EmptyObjectArray = new object[] {
@@ -96,8 +96,8 @@ namespace Jp.Zendebex.Client.Core.Proxy {
                 // Keys are the boxed enum values of the main client, so lookups match by value
                 // equality; the four entries must cover every value it can return.
                 _errorReactionKindMap = new Dictionary<object, ErrorReactionKind>();
-                var type = _assembly.GetType(
-                        "Jp.Zendebex.Client.Core.Model.ErrorReactionKind");
+                var type = _assembly.GetType("Jp.Zendebex.Client.Core." +
+                        "Model.ErrorReactionKind");
                 _errorReactionKindMap.Add(FieldGetter<object>.Get(type, "Retry"), ErrorReactionKind.Retry);
                 _errorReactionKindMap.Add(FieldGetter<object>.Get(type, "Skip"), ErrorReactionKind.Skip);
                 _errorReactionKindMap.Add(FieldGetter<object>.Get(type, "Break"), ErrorReactionKind.Break);
