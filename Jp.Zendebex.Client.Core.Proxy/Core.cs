@@ -93,8 +93,8 @@ namespace Jp.Zendebex.Client.Core.Proxy {
                 var operation = MethodInvoker<object>.CreateGetter(instance, "Operation").Invoke();
                 _handleTransferError = MethodInvoker<object>.CreateMethod(
                         operation, "HandleTransferError");
-                // Keys are the boxed enum values of the main client, so lookups match by value
-                // equality; the four entries must cover every value it can return.
+                // Keys are the main client's ErrorReactionKind instances, one per kind, so lookups
+                // match by reference; the four entries must cover every kind it can return.
                 _errorReactionKindMap = new Dictionary<object, ErrorReactionKind>();
                 var type = _assembly.GetType("Jp.Zendebex.Client.Core." +
                         "Model.ErrorReactionKind");
