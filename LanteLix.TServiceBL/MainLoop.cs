@@ -18,7 +18,7 @@ namespace LanteLix.TServiceBL
 
         public static bool is終了フラグ()
         {
-            return 処理終了フラグ == true;
+            return 処理終了フラグ;
         }
 
 
@@ -163,7 +163,7 @@ namespace LanteLix.TServiceBL
 
                     // Only tasks marked for processing are scanned. Tasks that are not marked cost
                     // only the wait above.
-                    if (task.処理対象フラグ == true)
+                    if (task.処理対象フラグ)
                     {
                         var log = TLog.Create(task.ID, "UpdateCheck");
                         switch (task.UpDownStatus)
