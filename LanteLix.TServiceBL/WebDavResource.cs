@@ -39,13 +39,12 @@ public class WebDavResource
 		//         AbsolutePath は "aaa/bbb/ccc.txt"
 			get
 			{
-				string ret = this.Rs.Id.Uri.AbsoluteUri.Replace(TopPath + "/", "");
-				return ret;
+				return this.Rs.Id.Uri.AbsoluteUri.Replace(TopPath + "/", "");
 			}
 		
 	}
 
-	//末尾にスラッシュを含まない。
+	//末尾にスラッシュを含む。
 	public string ParentPath
 	{
 		get
