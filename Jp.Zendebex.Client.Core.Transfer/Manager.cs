@@ -125,15 +125,13 @@ namespace Jp.Zendebex.Client.Core.Transfer
 				long v = this.Core.CurrentDatabaseVersion;
 
 				{
-					{
-						var localDatabase = Path.Combine(Core.CurrentDatabasePath, MasterDatabase);
-						SchemaSettingUpdate(localDatabase, v);
-					}
+					var localDatabase = Path.Combine(Core.CurrentDatabasePath, MasterDatabase);
+					SchemaSettingUpdate(localDatabase, v);
+				}
 
-					{
-						var localDatabase = Path.Combine(Core.CurrentDatabasePath, TransactionDatabase);
-						SchemaRecordUpdate(localDatabase, v);
-					}
+				{
+					var localDatabase = Path.Combine(Core.CurrentDatabasePath, TransactionDatabase);
+					SchemaRecordUpdate(localDatabase, v);
 				}
 			}
 
